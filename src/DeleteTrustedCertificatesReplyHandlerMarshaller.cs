@@ -1,6 +1,4 @@
 using System.IO;
-using StubBase = Ixvera.Proglibs.Ipc2.StubBase;
-using ProxyBase = Ixvera.Proglibs.Ipc2.ProxyBase;
 using Int32Marshaller = Ixvera.Proglibs.Ipc2.IntMarshaller;
 using ConnectionHandler = Ixvera.Proglibs.Ipc2.ConnectionHandler;
 using IStub = Ixvera.Proglibs.Ipc2.IStub;

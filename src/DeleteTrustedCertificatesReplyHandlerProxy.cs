@@ -1,15 +1,10 @@
 using dus = Ixvera.Proglibs.Dus.Dus;
-using StubBase = Ixvera.Proglibs.Ipc2.StubBase;
-using ProxyBase = Ixvera.Proglibs.Ipc2.ProxyBase;
 using Int32Marshaller = Ixvera.Proglibs.Ipc2.IntMarshaller;
 using ByteMarshaller = Ixvera.Proglibs.Ipc2.ByteMarshaller;
-using BooleanMarshaller = Ixvera.Proglibs.Ipc2.BooleanMarshaller;
 using ByteStream = Ixvera.Proglibs.Ipc2.ByteStream;
 using ConnectionHandler = Ixvera.Proglibs.Ipc2.ConnectionHandler;
 using IStub = Ixvera.Proglibs.Ipc2.IStub;
 using IProxy = Ixvera.Proglibs.Ipc2.IProxy;
-using EnumMarshaller = Ixvera.Proglibs.Ipc2.EnumMarshaller;
-using LogLevelMarshaller = Ixvera.Proglibs.Ipc2.LogLevelMarshaller;
 
 namespace Ixvera.IFace.Cosi {
 internal class DeleteTrustedCertificatesReplyHandlerProxy : IDeleteTrustedCertificatesReplyHandler, IProxy

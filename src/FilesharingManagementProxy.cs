@@ -2,7 +2,6 @@ namespace Ixvera.IFace.Cosi {
 using System;
 using Ixvera.Proglibs.Ipc2;
 using Ixvera.Proglibs.Dus;
-using Ixvera.Proglibs.DateTimeHelper;
 
 // Client side proxy class of the stub
 internal class FilesharingManagementProxy : IFilesharingManagement, IProxy

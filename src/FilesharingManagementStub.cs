@@ -1,7 +1,6 @@
 namespace Ixvera.IFace.Cosi {
 using Ixvera.Proglibs.Ipc2;
 using Ixvera.Proglibs.Dus;
-using Ixvera.Proglibs.DateTimeHelper;
 
 // the server side stub code
 // the code that shall be called if a call gets forwarded to this process and interface

@@ -2,7 +2,6 @@ namespace Ixvera.IFace.Cosi
 {
 	using Ixvera.Proglibs.Ipc2;
 
-	using Ixvera.Proglibs.Dtp;
 	using Ixvera.Proglibs.Dus;
 
 	using System.Collections.Generic;

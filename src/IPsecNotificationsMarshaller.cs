@@ -1,7 +1,6 @@
 namespace Ixvera.IFace.Cosi
 {
 	using Ixvera.Proglibs.Ipc2;
-	using Ixvera.Proglibs.Dtp;
 	using System.IO;
 
 	/// <summary>

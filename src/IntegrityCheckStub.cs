@@ -1,7 +1,6 @@
 using Ixvera.IFace;
 using Ixvera.Proglibs.Dus;
 using Ixvera.Proglibs.Ipc2;
-using Ixvera.Types.DateTime;
 
 namespace Ixvera.IFace.Cosi
 {

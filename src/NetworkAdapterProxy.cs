@@ -1,6 +1,5 @@
 namespace Ixvera.IFace.Cosi
 {
-    using Ixvera.Proglibs.DateTime;
     using System;
     using Ixvera.Proglibs.Ipc2;
 

@@ -1,4 +1,3 @@
-using Ixvera.Proglibs.DateTime;
 using System.IO;
 
 

@@ -2,7 +2,6 @@ namespace Ixvera.IFace.Cosi {
 using System.IO;
 using Ixvera.Proglibs.Ipc2;
 using Ixvera.Proglibs.Dus;
-using Ixvera.Proglibs.DateTimeHelper;
 
 public static class ProxySettingsNotificationsMarshaller {
 

@@ -1,7 +1,6 @@
 using Ixvera.Proglibs.Ipc2;
 using Ixvera.Proglibs.Dus;
 using System;
-using DateTime = Ixvera.Proglibs.DateTime.DateTime;
 
 namespace Ixvera.IFace.Cosi
 {

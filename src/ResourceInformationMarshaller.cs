@@ -1,6 +1,5 @@
 using Ixvera.Proglibs.Ipc2;
 using System;
-using DateTime = Ixvera.Proglibs.DateTime.DateTime;
 
 namespace Ixvera.IFace.Cosi
 {
