@@ -61,7 +61,11 @@ namespace Ixvera.Proglibs.Ipc2 {
         else
           client.Connect(host, Port(name));
         var writer = new BinaryWriter(client.GetStream());
-        WriteHello(writer, name, requiredServices);
+        writer.Write(name);
+        writer.Write(requiredServices.Count);
+        foreach (string service in requiredServices)
+          writer.Write(service);
+        writer.Flush();
         if (client.GetStream().ReadByte() != 1)
           throw new IOException("Service " + name + " refused the connection");
       } catch (Exception) {
@@ -107,14 +111,6 @@ namespace Ixvera.Proglibs.Ipc2 {
         mServerConnections.Add(ch);
       }
       ch.Start();
-    }
-
-    private static void WriteHello(BinaryWriter writer, string name, List<string> requiredServices) {
-      writer.Write(name);
-      writer.Write(requiredServices.Count);
-      foreach (string service in requiredServices)
-        writer.Write(service);
-      writer.Flush();
     }
 
     private static int Port(string name) {
