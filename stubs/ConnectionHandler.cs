@@ -44,6 +44,7 @@ namespace Ixvera.Proglibs.Ipc2 {
 
     internal ConnectionHandler(TcpClient client, bool isServer, List<string> requiredServices) {
       mClient = client;
+      mClient.NoDelay = true;
       mStream = client.GetStream();
       IsServer = isServer;
       mRequiredServices = requiredServices;
@@ -161,14 +162,14 @@ namespace Ixvera.Proglibs.Ipc2 {
     }
 
     private void Write(byte kind, int callId, byte[] payload) {
-      byte[] header = new byte[9];
-      BitConverter.TryWriteBytes(new Span<byte>(header, 0, 4), payload.Length);
-      header[4] = kind;
-      BitConverter.TryWriteBytes(new Span<byte>(header, 5, 4), callId);
+      byte[] frame = new byte[9 + payload.Length];
+      BitConverter.TryWriteBytes(new Span<byte>(frame, 0, 4), payload.Length);
+      frame[4] = kind;
+      BitConverter.TryWriteBytes(new Span<byte>(frame, 5, 4), callId);
+      payload.CopyTo(frame, 9);
       try {
         lock (mWriteLock) {
-          mStream.Write(header, 0, header.Length);
-          mStream.Write(payload, 0, payload.Length);
+          mStream.Write(frame, 0, frame.Length);
         }
       } catch (Exception) {
         Close();
