@@ -23,6 +23,14 @@ namespace Ixvera.IFace.Cosi.Tests {
       return fake;
     }
 
+    /// <summary>A fake that answers each named method with the value after its name.</summary>
+    public static T Returning<T>(params object[] nameThenValue) {
+      return Of<T>((name, args) => {
+        int at = Array.IndexOf(nameThenValue, name);
+        return at < 0 ? null : nameThenValue[at + 1];
+      });
+    }
+
     /// <summary>The arguments of the last call of that name to the fake.</summary>
     public static object[] Args(object fake, string name) {
       lock (((Fake)fake).mCalls) {
@@ -50,10 +58,12 @@ namespace Ixvera.IFace.Cosi.Tests {
   /// <summary>Hosts a server's ICos and connects to it, as a server process and a client would.</summary>
   public sealed class Host : IDisposable {
     public Host(ICos server) {
+      Server = server;
       CosConnector.RegisterServer(server);
       Client = CosConnector.Connect();
     }
 
+    public ICos Server { get; }
     public ICos Client { get; }
 
     /// <summary>
