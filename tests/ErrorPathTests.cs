@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Runtime.CompilerServices;
 using Ixvera.IFace.Cosi;
 using Xunit;
 
@@ -31,6 +32,7 @@ namespace Ixvera.IFace.Cosi.Tests {
       using (var host = Host.ForSession(out _, ntp)) {
         IServerSession session = host.Client.RegisterClient("panel");
         INtp client = session.GetNtpControl();
+        Assert.Same(client, session.GetNtpControl());
         Assert.Equal("ntp.example.org", client.GetServerName());
 
         ((Ixvera.Proglibs.Ipc2.IProxy)client).ReleaseReferences();
@@ -38,6 +40,23 @@ namespace Ixvera.IFace.Cosi.Tests {
         var error = Assert.Throws<InvalidOperationException>(() => client.GetServerName());
         Assert.Contains("connection was lost", error.Message);
       }
+    }
+
+    [Fact]
+    public void UnusedProxyIsFinalizedAndReleasesTheServersStub() {
+      using (var host = Host.ForSession(out _, Fake.Of<INtp>())) {
+        IServerSession session = host.Client.RegisterClient("panel");
+        int firstId = StubIdOfADroppedProxy(session);
+        GC.Collect();
+        GC.WaitForPendingFinalizers();
+
+        Assert.NotEqual(firstId, ((Ixvera.Proglibs.Ipc2.IProxy)session.GetNtpControl()).StubId);
+      }
+    }
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    private static int StubIdOfADroppedProxy(IServerSession session) {
+      return ((Ixvera.Proglibs.Ipc2.IProxy)session.GetNtpControl()).StubId;
     }
   }
 }
