@@ -95,8 +95,15 @@ namespace Ixvera.IFace.Cosi
           IntMarshaller.Encode(toSend.Writer, mReferenceCount, mConnectionHandler);
 
   
-          ByteStream reply = mConnectionHandler.Send(toSend, true);
-          mConnectionHandler.Free(reply);
+          try
+          {
+            ByteStream reply = mConnectionHandler.Send(toSend, true);
+            mConnectionHandler.Free(reply);
+          }
+          catch (Exception)
+          {
+            /* Ignore this */
+          }
       }
       mConnectionHandler.RemoveProxy(StubId);
     }
