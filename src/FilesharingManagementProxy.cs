@@ -66,7 +66,7 @@ internal class FilesharingManagementProxy : IFilesharingManagement, IProxy
 			var toSend = mConnectionHandler.Allocate(13);
 			IntMarshaller.Encode(toSend.Writer, StubId, mConnectionHandler);
 			ByteMarshaller.Encode(toSend.Writer, mModuleId, mConnectionHandler);
-			IntMarshaller.Encode(toSend.Writer, 60, mConnectionHandler);
+			IntMarshaller.Encode(toSend.Writer, (int)FunctionID.FILESHARINGMANAGEMENT__REMOVE_REF, mConnectionHandler);
 			// Read without the lock taken in IncreaseReferenceCount, so a concurrent increase
 			// during release may not be counted.
 			IntMarshaller.Encode(toSend.Writer, mReferenceCount, mConnectionHandler);
@@ -102,7 +102,7 @@ internal class FilesharingManagementProxy : IFilesharingManagement, IProxy
 		ByteMarshaller.Encode(__ipc2_toSend_.Writer, mModuleId, mConnectionHandler);
 		// Method ids are fixed per operation and must match the stub's FunctionID values; this one
 		// is 61, and the remaining methods follow in order up to 72.
-		IntMarshaller.Encode(__ipc2_toSend_.Writer, 61, mConnectionHandler);
+		IntMarshaller.Encode(__ipc2_toSend_.Writer, (int)FunctionID.FILESHARINGMANAGEMENT_SET_SMB_FILESHARING_ENABLED, mConnectionHandler);
 		BoolMarshaller.Encode(__ipc2_toSend_.Writer, filesharingEnabled, mConnectionHandler);
 		// No return value or out parameter, so a lost connection (null response) is tolerated here
 		// instead of asserted.
@@ -123,7 +123,7 @@ internal class FilesharingManagementProxy : IFilesharingManagement, IProxy
 		__ipc2_toSend_ = mConnectionHandler.Allocate(len);
 		IntMarshaller.Encode(__ipc2_toSend_.Writer, StubId, mConnectionHandler);
 		ByteMarshaller.Encode(__ipc2_toSend_.Writer, mModuleId, mConnectionHandler);
-		IntMarshaller.Encode(__ipc2_toSend_.Writer, 62, mConnectionHandler);
+		IntMarshaller.Encode(__ipc2_toSend_.Writer, (int)FunctionID.FILESHARINGMANAGEMENT_SET_WEBDAV_FILESHARING_ENABLED, mConnectionHandler);
 		BoolMarshaller.Encode(__ipc2_toSend_.Writer, filesharingEnabled, mConnectionHandler);
 		ByteStream response = mConnectionHandler.Send(__ipc2_toSend_, true);
 		mConnectionHandler.Free(response);
@@ -143,7 +143,7 @@ internal class FilesharingManagementProxy : IFilesharingManagement, IProxy
 		__ipc2_toSend_ = mConnectionHandler.Allocate(len);
 		IntMarshaller.Encode(__ipc2_toSend_.Writer, StubId, mConnectionHandler);
 		ByteMarshaller.Encode(__ipc2_toSend_.Writer, mModuleId, mConnectionHandler);
-		IntMarshaller.Encode(__ipc2_toSend_.Writer, 63, mConnectionHandler);
+		IntMarshaller.Encode(__ipc2_toSend_.Writer, (int)FunctionID.FILESHARINGMANAGEMENT_ADD_SHARE, mConnectionHandler);
 		StringMarshaller.Encode(__ipc2_toSend_.Writer, shareName, mConnectionHandler);
 		StringListMarshaller.Encode(__ipc2_toSend_.Writer, access, mConnectionHandler, mBrokers);
 		ByteStream response = mConnectionHandler.Send(__ipc2_toSend_, true);
@@ -170,7 +170,7 @@ internal class FilesharingManagementProxy : IFilesharingManagement, IProxy
 		__ipc2_toSend_ = mConnectionHandler.Allocate(len);
 		IntMarshaller.Encode(__ipc2_toSend_.Writer, StubId, mConnectionHandler);
 		ByteMarshaller.Encode(__ipc2_toSend_.Writer, mModuleId, mConnectionHandler);
-		IntMarshaller.Encode(__ipc2_toSend_.Writer, 64, mConnectionHandler);
+		IntMarshaller.Encode(__ipc2_toSend_.Writer, (int)FunctionID.FILESHARINGMANAGEMENT_RENAME_SHARE, mConnectionHandler);
 		StringMarshaller.Encode(__ipc2_toSend_.Writer, oldShareName, mConnectionHandler);
 		StringMarshaller.Encode(__ipc2_toSend_.Writer, newShareName, mConnectionHandler);
 		StringListMarshaller.Encode(__ipc2_toSend_.Writer, access, mConnectionHandler, mBrokers);
@@ -194,7 +194,7 @@ internal class FilesharingManagementProxy : IFilesharingManagement, IProxy
 		__ipc2_toSend_ = mConnectionHandler.Allocate(len);
 		IntMarshaller.Encode(__ipc2_toSend_.Writer, StubId, mConnectionHandler);
 		ByteMarshaller.Encode(__ipc2_toSend_.Writer, mModuleId, mConnectionHandler);
-		IntMarshaller.Encode(__ipc2_toSend_.Writer, 65, mConnectionHandler);
+		IntMarshaller.Encode(__ipc2_toSend_.Writer, (int)FunctionID.FILESHARINGMANAGEMENT_SET_SHARE_ACCESS, mConnectionHandler);
 		StringMarshaller.Encode(__ipc2_toSend_.Writer, shareName, mConnectionHandler);
 		StringListMarshaller.Encode(__ipc2_toSend_.Writer, access, mConnectionHandler, mBrokers);
 		ByteStream response = mConnectionHandler.Send(__ipc2_toSend_, true);
@@ -215,7 +215,7 @@ internal class FilesharingManagementProxy : IFilesharingManagement, IProxy
 		__ipc2_toSend_ = mConnectionHandler.Allocate(len);
 		IntMarshaller.Encode(__ipc2_toSend_.Writer, StubId, mConnectionHandler);
 		ByteMarshaller.Encode(__ipc2_toSend_.Writer, mModuleId, mConnectionHandler);
-		IntMarshaller.Encode(__ipc2_toSend_.Writer, 66, mConnectionHandler);
+		IntMarshaller.Encode(__ipc2_toSend_.Writer, (int)FunctionID.FILESHARINGMANAGEMENT_REMOVE_SHARE, mConnectionHandler);
 		StringMarshaller.Encode(__ipc2_toSend_.Writer, shareName, mConnectionHandler);
 		ByteStream response = mConnectionHandler.Send(__ipc2_toSend_, true);
 		Dus.Assert(response != null, "The connection was lost unexpectedly during method call but 'FilesharingManagement.RemoveShare' has a return value or out params!", "DUS", (@"C:\agent01\_work\5\b\Release_Win32\interfaces\InterMediates\cosi.ifcodegen\"+
@@ -235,7 +235,7 @@ internal class FilesharingManagementProxy : IFilesharingManagement, IProxy
 		__ipc2_toSend_ = mConnectionHandler.Allocate(len);
 		IntMarshaller.Encode(__ipc2_toSend_.Writer, StubId, mConnectionHandler);
 		ByteMarshaller.Encode(__ipc2_toSend_.Writer, mModuleId, mConnectionHandler);
-		IntMarshaller.Encode(__ipc2_toSend_.Writer, 67, mConnectionHandler);
+		IntMarshaller.Encode(__ipc2_toSend_.Writer, (int)FunctionID.FILESHARINGMANAGEMENT_GET_SHARE_LIST, mConnectionHandler);
 		ByteStream response = mConnectionHandler.Send(__ipc2_toSend_, true);
 		Dus.Assert(response != null, "The connection was lost unexpectedly during method call but 'FilesharingManagement.GetShareList' has a return value or out params!", "DUS", (@"C:\agent01\_work\5\b\Release_Win32\interfaces\InterMediates\cosi.ifcodegen\"+
 				@"generated\cs2\cosi\csharp2\src\FilesharingManagementProxy.cs"), 223, "GetShareList");
@@ -256,7 +256,7 @@ internal class FilesharingManagementProxy : IFilesharingManagement, IProxy
 		__ipc2_toSend_ = mConnectionHandler.Allocate(len);
 		IntMarshaller.Encode(__ipc2_toSend_.Writer, StubId, mConnectionHandler);
 		ByteMarshaller.Encode(__ipc2_toSend_.Writer, mModuleId, mConnectionHandler);
-		IntMarshaller.Encode(__ipc2_toSend_.Writer, 68, mConnectionHandler);
+		IntMarshaller.Encode(__ipc2_toSend_.Writer, (int)FunctionID.FILESHARINGMANAGEMENT_CREATE_FILESHARING_ACCOUNT, mConnectionHandler);
 		StringMarshaller.Encode(__ipc2_toSend_.Writer, userName, mConnectionHandler);
 		StringMarshaller.Encode(__ipc2_toSend_.Writer, password, mConnectionHandler);
 		// The only call sent with false as the second Send argument; every other call passes true.
@@ -278,7 +278,7 @@ internal class FilesharingManagementProxy : IFilesharingManagement, IProxy
 		__ipc2_toSend_ = mConnectionHandler.Allocate(len);
 		IntMarshaller.Encode(__ipc2_toSend_.Writer, StubId, mConnectionHandler);
 		ByteMarshaller.Encode(__ipc2_toSend_.Writer, mModuleId, mConnectionHandler);
-		IntMarshaller.Encode(__ipc2_toSend_.Writer, 69, mConnectionHandler);
+		IntMarshaller.Encode(__ipc2_toSend_.Writer, (int)FunctionID.FILESHARINGMANAGEMENT_DELETE_FILESHARING_ACCOUNT, mConnectionHandler);
 		StringMarshaller.Encode(__ipc2_toSend_.Writer, userName, mConnectionHandler);
 		ByteStream response = mConnectionHandler.Send(__ipc2_toSend_, true);
 		Dus.Assert(response != null, "The connection was lost unexpectedly during method call but 'FilesharingManagement.DeleteFilesharingAccount' has a return value or out params!", "DUS", (@"C:\agent01\_work\5\b\Release_Win32\interfaces\InterMediates\cosi.ifcodegen\"+
@@ -297,7 +297,7 @@ internal class FilesharingManagementProxy : IFilesharingManagement, IProxy
 		__ipc2_toSend_ = mConnectionHandler.Allocate(len);
 		IntMarshaller.Encode(__ipc2_toSend_.Writer, StubId, mConnectionHandler);
 		ByteMarshaller.Encode(__ipc2_toSend_.Writer, mModuleId, mConnectionHandler);
-		IntMarshaller.Encode(__ipc2_toSend_.Writer, 70, mConnectionHandler);
+		IntMarshaller.Encode(__ipc2_toSend_.Writer, (int)FunctionID.FILESHARINGMANAGEMENT_GET_FILESHARING_USER_ACCOUNTS, mConnectionHandler);
 		ByteStream response = mConnectionHandler.Send(__ipc2_toSend_, true);
 		Dus.Assert(response != null, "The connection was lost unexpectedly during method call but 'FilesharingManagement.GetFilesharingUserAccounts' has a return value or out params!", "DUS", (@"C:\agent01\_work\5\b\Release_Win32\interfaces\InterMediates\cosi.ifcodegen\"+
 				@"generated\cs2\cosi\csharp2\src\FilesharingManagementProxy.cs"), 287, "GetFilesharingUserAccounts");
@@ -316,7 +316,7 @@ internal class FilesharingManagementProxy : IFilesharingManagement, IProxy
 		__ipc2_toSend_ = mConnectionHandler.Allocate(len);
 		IntMarshaller.Encode(__ipc2_toSend_.Writer, StubId, mConnectionHandler);
 		ByteMarshaller.Encode(__ipc2_toSend_.Writer, mModuleId, mConnectionHandler);
-		IntMarshaller.Encode(__ipc2_toSend_.Writer, 71, mConnectionHandler);
+		IntMarshaller.Encode(__ipc2_toSend_.Writer, (int)FunctionID.FILESHARINGMANAGEMENT_GET_RESERVED_ACCOUNT_NAMES, mConnectionHandler);
 		ByteStream response = mConnectionHandler.Send(__ipc2_toSend_, true);
 		Dus.Assert(response != null, "The connection was lost unexpectedly during method call but 'FilesharingManagement.GetReservedAccountNames' has a return value or out params!", "DUS", (@"C:\agent01\_work\5\b\Release_Win32\interfaces\InterMediates\cosi.ifcodegen\"+
 				@"generated\cs2\cosi\csharp2\src\FilesharingManagementProxy.cs"), 306, "GetReservedAccountNames");
@@ -335,7 +335,7 @@ internal class FilesharingManagementProxy : IFilesharingManagement, IProxy
 		__ipc2_toSend_ = mConnectionHandler.Allocate(len);
 		IntMarshaller.Encode(__ipc2_toSend_.Writer, StubId, mConnectionHandler);
 		ByteMarshaller.Encode(__ipc2_toSend_.Writer, mModuleId, mConnectionHandler);
-		IntMarshaller.Encode(__ipc2_toSend_.Writer, 72, mConnectionHandler);
+		IntMarshaller.Encode(__ipc2_toSend_.Writer, (int)FunctionID.FILESHARINGMANAGEMENT_SET_EXECUTION_DENIAL, mConnectionHandler);
 		StringMarshaller.Encode(__ipc2_toSend_.Writer, folderPath, mConnectionHandler);
 		ByteStream response = mConnectionHandler.Send(__ipc2_toSend_, true);
 		mConnectionHandler.Free(response);

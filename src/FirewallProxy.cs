@@ -76,7 +76,7 @@ namespace Ixvera.IFace.Cosi {
         ByteMarshaller.Encode(stream.Writer, mModuleId, mConnectionHandler);
         // 153 is the release call; the stub reads it as FIREWALL__REMOVE_REF and then reads the
         // count that follows.
-        IntMarshaller.Encode(stream.Writer, 153, mConnectionHandler);
+        IntMarshaller.Encode(stream.Writer, (int)FunctionID.FIREWALL__REMOVE_REF, mConnectionHandler);
         IntMarshaller.Encode(stream.Writer, mReferenceCount, mConnectionHandler);
 
         ByteStream result = mConnectionHandler.Send(stream, true);
@@ -112,7 +112,7 @@ namespace Ixvera.IFace.Cosi {
       ByteMarshaller.Encode(stream.Writer, mModuleId, mConnectionHandler);
       // Function ids must match the FunctionID values the stub switches on; renumbering either
       // side breaks the call.
-      IntMarshaller.Encode(stream.Writer, 154, mConnectionHandler);
+      IntMarshaller.Encode(stream.Writer, (int)FunctionID.FIREWALL_ENABLE_RULE, mConnectionHandler);
   
       // Arguments must be encoded in the same order the stub decodes them.
       FirewallRuleMarshaller.Encode(stream.Writer, rule, mConnectionHandler);
@@ -133,7 +133,7 @@ namespace Ixvera.IFace.Cosi {
   
       IntMarshaller.Encode(stream.Writer, StubId, mConnectionHandler);
       ByteMarshaller.Encode(stream.Writer, mModuleId, mConnectionHandler);
-      IntMarshaller.Encode(stream.Writer, 155, mConnectionHandler);
+      IntMarshaller.Encode(stream.Writer, (int)FunctionID.FIREWALL_DISABLE_RULE, mConnectionHandler);
   
       FirewallRuleMarshaller.Encode(stream.Writer, rule, mConnectionHandler);
   
@@ -151,7 +151,7 @@ namespace Ixvera.IFace.Cosi {
   
       IntMarshaller.Encode(stream.Writer, StubId, mConnectionHandler);
       ByteMarshaller.Encode(stream.Writer, mModuleId, mConnectionHandler);
-      IntMarshaller.Encode(stream.Writer, 156, mConnectionHandler);
+      IntMarshaller.Encode(stream.Writer, (int)FunctionID.FIREWALL_IS_RULE_ENABLED, mConnectionHandler);
   
       FirewallRuleMarshaller.Encode(stream.Writer, rule, mConnectionHandler);
   
@@ -183,7 +183,7 @@ namespace Ixvera.IFace.Cosi {
   
       IntMarshaller.Encode(stream.Writer, StubId, mConnectionHandler);
       ByteMarshaller.Encode(stream.Writer, mModuleId, mConnectionHandler);
-      IntMarshaller.Encode(stream.Writer, 157, mConnectionHandler);
+      IntMarshaller.Encode(stream.Writer, (int)FunctionID.FIREWALL_MODIFY_REMOTE_ADDRESS, mConnectionHandler);
   
       FirewallRuleMarshaller.Encode(stream.Writer, rule, mConnectionHandler);
       StringMarshaller.Encode(stream.Writer, remoteAddress, mConnectionHandler);
@@ -204,7 +204,7 @@ namespace Ixvera.IFace.Cosi {
   
       IntMarshaller.Encode(stream.Writer, StubId, mConnectionHandler);
       ByteMarshaller.Encode(stream.Writer, mModuleId, mConnectionHandler);
-      IntMarshaller.Encode(stream.Writer, 158, mConnectionHandler);
+      IntMarshaller.Encode(stream.Writer, (int)FunctionID.FIREWALL_MODIFY_REMOTE_PORT, mConnectionHandler);
   
       FirewallRuleMarshaller.Encode(stream.Writer, rule, mConnectionHandler);
       IntMarshaller.Encode(stream.Writer, port, mConnectionHandler);
@@ -224,7 +224,7 @@ namespace Ixvera.IFace.Cosi {
   
       IntMarshaller.Encode(stream.Writer, StubId, mConnectionHandler);
       ByteMarshaller.Encode(stream.Writer, mModuleId, mConnectionHandler);
-      IntMarshaller.Encode(stream.Writer, 159, mConnectionHandler);
+      IntMarshaller.Encode(stream.Writer, (int)FunctionID.FIREWALL_MODIFY_LOCAL_PORT, mConnectionHandler);
   
       FirewallRuleMarshaller.Encode(stream.Writer, rule, mConnectionHandler);
       IntMarshaller.Encode(stream.Writer, port, mConnectionHandler);
@@ -244,7 +244,7 @@ namespace Ixvera.IFace.Cosi {
   
       IntMarshaller.Encode(stream.Writer, StubId, mConnectionHandler);
       ByteMarshaller.Encode(stream.Writer, mModuleId, mConnectionHandler);
-      IntMarshaller.Encode(stream.Writer, 160, mConnectionHandler);
+      IntMarshaller.Encode(stream.Writer, (int)FunctionID.FIREWALL_IS_PORT_IN_USE, mConnectionHandler);
   
       IntMarshaller.Encode(stream.Writer, port, mConnectionHandler);
       PortDirectionMarshaller.Encode(stream.Writer, direction, mConnectionHandler);

@@ -101,7 +101,7 @@ namespace Ixvera.IFace.Cosi
         Ixvera.Proglibs.Ipc2.IntMarshaller.Encode(stream.Writer, this.StubId, this.mConnectionHandler);
         Ixvera.Proglibs.Ipc2.ByteMarshaller.Encode(stream.Writer, this.mModuleId, this.mConnectionHandler);
         //IInterfaceDynamicProxy::ReleaseReferences is 'hardcoded' to 164
-        Ixvera.Proglibs.Ipc2.IntMarshaller.Encode(stream.Writer, 164, this.mConnectionHandler);
+        Ixvera.Proglibs.Ipc2.IntMarshaller.Encode(stream.Writer, (int)FunctionID.IPSECCONFIGURATOR__REMOVE_REF, this.mConnectionHandler);
         // The whole count is sent in one message, so every reference handed out through
         // IncreaseReferenceCount is returned at once. For example, after two increments the stub
         // receives 3.
@@ -148,7 +148,7 @@ namespace Ixvera.IFace.Cosi
       Ixvera.Proglibs.Ipc2.ByteMarshaller.Encode(buffer.Writer, mModuleId, mConnectionHandler);
       // Method id 165 is Subscribe. It is followed by the client name, then the observer, in that
       // order.
-      Ixvera.Proglibs.Ipc2.IntMarshaller.Encode(buffer.Writer, 165, mConnectionHandler);
+      Ixvera.Proglibs.Ipc2.IntMarshaller.Encode(buffer.Writer, (int)FunctionID.IPSECCONFIGURATOR_SUBSCRIBE, mConnectionHandler);
       Ixvera.Proglibs.Ipc2.StringMarshaller.Encode(buffer.Writer, clientName, mConnectionHandler);
       // The observer is marshalled as a remote reference, so the service can call back into it
       // after this method returns.
@@ -181,7 +181,7 @@ namespace Ixvera.IFace.Cosi
       Ixvera.Proglibs.Ipc2.IntMarshaller.Encode(buffer.Writer, StubId, mConnectionHandler);
       Ixvera.Proglibs.Ipc2.ByteMarshaller.Encode(buffer.Writer, mModuleId, mConnectionHandler);
       // Method id 166 is Unsubscribe, and the observer reference is its only argument.
-      Ixvera.Proglibs.Ipc2.IntMarshaller.Encode(buffer.Writer, 166, mConnectionHandler);
+      Ixvera.Proglibs.Ipc2.IntMarshaller.Encode(buffer.Writer, (int)FunctionID.IPSECCONFIGURATOR_UNSUBSCRIBE, mConnectionHandler);
       IPsecNotificationsMarshaller.Encode(buffer.Writer, observer, mConnectionHandler, mBrokers);
 
       ByteStream replyBuffer = mConnectionHandler.Send(buffer, true);
@@ -208,7 +208,7 @@ namespace Ixvera.IFace.Cosi
       Ixvera.Proglibs.Ipc2.IntMarshaller.Encode(buffer.Writer, StubId, mConnectionHandler);
       Ixvera.Proglibs.Ipc2.ByteMarshaller.Encode(buffer.Writer, mModuleId, mConnectionHandler);
       // Method id 167 is AddRule. The rule is written first, then the reply handler.
-      Ixvera.Proglibs.Ipc2.IntMarshaller.Encode(buffer.Writer, 167, mConnectionHandler);
+      Ixvera.Proglibs.Ipc2.IntMarshaller.Encode(buffer.Writer, (int)FunctionID.IPSECCONFIGURATOR_ADD_RULE, mConnectionHandler);
       IPsecRuleMarshaller.Encode(buffer.Writer, ruleToAdd, mConnectionHandler, mBrokers);
       EditIPsecReplyHandlerMarshaller.Encode(buffer.Writer, replyHandler, mConnectionHandler, mBrokers);
 
@@ -236,7 +236,7 @@ namespace Ixvera.IFace.Cosi
       Ixvera.Proglibs.Ipc2.IntMarshaller.Encode(buffer.Writer, StubId, mConnectionHandler);
       Ixvera.Proglibs.Ipc2.ByteMarshaller.Encode(buffer.Writer, mModuleId, mConnectionHandler);
       // Method id 168 is UpdateRule. The argument order is the rule, then the reply handler.
-      Ixvera.Proglibs.Ipc2.IntMarshaller.Encode(buffer.Writer, 168, mConnectionHandler);
+      Ixvera.Proglibs.Ipc2.IntMarshaller.Encode(buffer.Writer, (int)FunctionID.IPSECCONFIGURATOR_UPDATE_RULE, mConnectionHandler);
       IPsecRuleMarshaller.Encode(buffer.Writer, ruleToUpdate, mConnectionHandler, mBrokers);
       EditIPsecReplyHandlerMarshaller.Encode(buffer.Writer, replyHandler, mConnectionHandler, mBrokers);
 
@@ -264,7 +264,7 @@ namespace Ixvera.IFace.Cosi
       Ixvera.Proglibs.Ipc2.IntMarshaller.Encode(buffer.Writer, StubId, mConnectionHandler);
       Ixvera.Proglibs.Ipc2.ByteMarshaller.Encode(buffer.Writer, mModuleId, mConnectionHandler);
       // Method id 169 is DeleteRules. The id list comes first, then the reply handler.
-      Ixvera.Proglibs.Ipc2.IntMarshaller.Encode(buffer.Writer, 169, mConnectionHandler);
+      Ixvera.Proglibs.Ipc2.IntMarshaller.Encode(buffer.Writer, (int)FunctionID.IPSECCONFIGURATOR_DELETE_RULES, mConnectionHandler);
       IntegerListMarshaller.Encode(buffer.Writer, ids, mConnectionHandler, mBrokers);
       ReplyHandlerMarshaller.Encode(buffer.Writer, replyHandler, mConnectionHandler, mBrokers);
 
@@ -291,7 +291,7 @@ namespace Ixvera.IFace.Cosi
       Ixvera.Proglibs.Ipc2.IntMarshaller.Encode(buffer.Writer, StubId, mConnectionHandler);
       Ixvera.Proglibs.Ipc2.ByteMarshaller.Encode(buffer.Writer, mModuleId, mConnectionHandler);
       // Method id 170 is Validate. The rule is written first, then the validation reply handler.
-      Ixvera.Proglibs.Ipc2.IntMarshaller.Encode(buffer.Writer, 170, mConnectionHandler);
+      Ixvera.Proglibs.Ipc2.IntMarshaller.Encode(buffer.Writer, (int)FunctionID.IPSECCONFIGURATOR_VALIDATE, mConnectionHandler);
       IPsecRuleMarshaller.Encode(buffer.Writer, ruleToTest, mConnectionHandler, mBrokers);
       ValidateIPsecReplyHandlerMarshaller.Encode(buffer.Writer, replyHandler, mConnectionHandler, mBrokers);
 
@@ -317,7 +317,7 @@ namespace Ixvera.IFace.Cosi
       Ixvera.Proglibs.Ipc2.IntMarshaller.Encode(buffer.Writer, StubId, mConnectionHandler);
       Ixvera.Proglibs.Ipc2.ByteMarshaller.Encode(buffer.Writer, mModuleId, mConnectionHandler);
       // Method id 171 is SetIPsecEnabled, and its only argument is one bool.
-      Ixvera.Proglibs.Ipc2.IntMarshaller.Encode(buffer.Writer, 171, mConnectionHandler);
+      Ixvera.Proglibs.Ipc2.IntMarshaller.Encode(buffer.Writer, (int)FunctionID.IPSECCONFIGURATOR_SET_I_PSEC_ENABLED, mConnectionHandler);
       Ixvera.Proglibs.Ipc2.BoolMarshaller.Encode(buffer.Writer, enabled, mConnectionHandler);
 
       ByteStream replyBuffer = mConnectionHandler.Send(buffer, true);
@@ -340,7 +340,7 @@ namespace Ixvera.IFace.Cosi
       Ixvera.Proglibs.Ipc2.IntMarshaller.Encode(buffer.Writer, StubId, mConnectionHandler);
       Ixvera.Proglibs.Ipc2.ByteMarshaller.Encode(buffer.Writer, mModuleId, mConnectionHandler);
       // Method id 172 is GetIPsecEnabled.
-      Ixvera.Proglibs.Ipc2.IntMarshaller.Encode(buffer.Writer, 172, mConnectionHandler);
+      Ixvera.Proglibs.Ipc2.IntMarshaller.Encode(buffer.Writer, (int)FunctionID.IPSECCONFIGURATOR_GET_I_PSEC_ENABLED, mConnectionHandler);
 
       // The true argument makes the call wait for the reply, which the getter needs to read the
       // value.
@@ -369,7 +369,7 @@ namespace Ixvera.IFace.Cosi
       Ixvera.Proglibs.Ipc2.IntMarshaller.Encode(buffer.Writer, StubId, mConnectionHandler);
       Ixvera.Proglibs.Ipc2.ByteMarshaller.Encode(buffer.Writer, mModuleId, mConnectionHandler);
       // Method id 173 is SetHttpsExemptionEnabled.
-      Ixvera.Proglibs.Ipc2.IntMarshaller.Encode(buffer.Writer, 173, mConnectionHandler);
+      Ixvera.Proglibs.Ipc2.IntMarshaller.Encode(buffer.Writer, (int)FunctionID.IPSECCONFIGURATOR_SET_HTTPS_EXEMPTION_ENABLED, mConnectionHandler);
       Ixvera.Proglibs.Ipc2.BoolMarshaller.Encode(buffer.Writer, enabled, mConnectionHandler);
 
       ByteStream replyBuffer = mConnectionHandler.Send(buffer, true);
@@ -390,7 +390,7 @@ namespace Ixvera.IFace.Cosi
       Ixvera.Proglibs.Ipc2.ByteMarshaller.Encode(buffer.Writer, mModuleId, mConnectionHandler);
       // Method id 174 is GetHttpsExemptionEnabled. It asserts and decodes in the same way as
       // GetIPsecEnabled.
-      Ixvera.Proglibs.Ipc2.IntMarshaller.Encode(buffer.Writer, 174, mConnectionHandler);
+      Ixvera.Proglibs.Ipc2.IntMarshaller.Encode(buffer.Writer, (int)FunctionID.IPSECCONFIGURATOR_GET_HTTPS_EXEMPTION_ENABLED, mConnectionHandler);
 
       ByteStream returnBuffer = mConnectionHandler.Send(buffer, true);
       Ixvera.Proglibs.Dus.Dus.Assert(returnBuffer != null, "The connection was lost unexpectedly during method call but 'IPsecConfigurator.GetHttpsExemptionEnabled' has a return value or out params!");
@@ -413,7 +413,7 @@ namespace Ixvera.IFace.Cosi
       Ixvera.Proglibs.Ipc2.IntMarshaller.Encode(buffer.Writer, StubId, mConnectionHandler);
       Ixvera.Proglibs.Ipc2.ByteMarshaller.Encode(buffer.Writer, mModuleId, mConnectionHandler);
       // Method id 175 is SetNeighbourDiscoveryExemptionEnabled.
-      Ixvera.Proglibs.Ipc2.IntMarshaller.Encode(buffer.Writer, 175, mConnectionHandler);
+      Ixvera.Proglibs.Ipc2.IntMarshaller.Encode(buffer.Writer, (int)FunctionID.IPSECCONFIGURATOR_SET_NEIGHBOUR_DISCOVERY_EXEMPTION_ENABLED, mConnectionHandler);
       Ixvera.Proglibs.Ipc2.BoolMarshaller.Encode(buffer.Writer, enabled, mConnectionHandler);
 
       ByteStream replyBuffer = mConnectionHandler.Send(buffer, true);
@@ -433,7 +433,7 @@ namespace Ixvera.IFace.Cosi
       Ixvera.Proglibs.Ipc2.IntMarshaller.Encode(buffer.Writer, StubId, mConnectionHandler);
       Ixvera.Proglibs.Ipc2.ByteMarshaller.Encode(buffer.Writer, mModuleId, mConnectionHandler);
       // Method id 176 is GetNeighbourDiscoveryExemptionEnabled.
-      Ixvera.Proglibs.Ipc2.IntMarshaller.Encode(buffer.Writer, 176, mConnectionHandler);
+      Ixvera.Proglibs.Ipc2.IntMarshaller.Encode(buffer.Writer, (int)FunctionID.IPSECCONFIGURATOR_GET_NEIGHBOUR_DISCOVERY_EXEMPTION_ENABLED, mConnectionHandler);
 
       ByteStream returnBuffer = mConnectionHandler.Send(buffer, true);
       Ixvera.Proglibs.Dus.Dus.Assert(returnBuffer != null, "The connection was lost unexpectedly during method call but 'IPsecConfigurator.GetNeighbourDiscoveryExemptionEnabled' has a return value or out params!");
@@ -456,7 +456,7 @@ namespace Ixvera.IFace.Cosi
       Ixvera.Proglibs.Ipc2.IntMarshaller.Encode(buffer.Writer, StubId, mConnectionHandler);
       Ixvera.Proglibs.Ipc2.ByteMarshaller.Encode(buffer.Writer, mModuleId, mConnectionHandler);
       // Method id 177 is SetIcmpExemptionEnabled.
-      Ixvera.Proglibs.Ipc2.IntMarshaller.Encode(buffer.Writer, 177, mConnectionHandler);
+      Ixvera.Proglibs.Ipc2.IntMarshaller.Encode(buffer.Writer, (int)FunctionID.IPSECCONFIGURATOR_SET_ICMP_EXEMPTION_ENABLED, mConnectionHandler);
       Ixvera.Proglibs.Ipc2.BoolMarshaller.Encode(buffer.Writer, enabled, mConnectionHandler);
 
       ByteStream replyBuffer = mConnectionHandler.Send(buffer, true);
@@ -476,7 +476,7 @@ namespace Ixvera.IFace.Cosi
       Ixvera.Proglibs.Ipc2.IntMarshaller.Encode(buffer.Writer, StubId, mConnectionHandler);
       Ixvera.Proglibs.Ipc2.ByteMarshaller.Encode(buffer.Writer, mModuleId, mConnectionHandler);
       // Method id 178 is GetIcmpExemptionEnabled.
-      Ixvera.Proglibs.Ipc2.IntMarshaller.Encode(buffer.Writer, 178, mConnectionHandler);
+      Ixvera.Proglibs.Ipc2.IntMarshaller.Encode(buffer.Writer, (int)FunctionID.IPSECCONFIGURATOR_GET_ICMP_EXEMPTION_ENABLED, mConnectionHandler);
 
       ByteStream returnBuffer = mConnectionHandler.Send(buffer, true);
       Ixvera.Proglibs.Dus.Dus.Assert(returnBuffer != null, "The connection was lost unexpectedly during method call but 'IPsecConfigurator.GetIcmpExemptionEnabled' has a return value or out params!");
@@ -499,7 +499,7 @@ namespace Ixvera.IFace.Cosi
       Ixvera.Proglibs.Ipc2.IntMarshaller.Encode(buffer.Writer, StubId, mConnectionHandler);
       Ixvera.Proglibs.Ipc2.ByteMarshaller.Encode(buffer.Writer, mModuleId, mConnectionHandler);
       // Method id 179 is SetDhcpExemptionEnabled.
-      Ixvera.Proglibs.Ipc2.IntMarshaller.Encode(buffer.Writer, 179, mConnectionHandler);
+      Ixvera.Proglibs.Ipc2.IntMarshaller.Encode(buffer.Writer, (int)FunctionID.IPSECCONFIGURATOR_SET_DHCP_EXEMPTION_ENABLED, mConnectionHandler);
       Ixvera.Proglibs.Ipc2.BoolMarshaller.Encode(buffer.Writer, enabled, mConnectionHandler);
 
       ByteStream replyBuffer = mConnectionHandler.Send(buffer, true);
@@ -519,7 +519,7 @@ namespace Ixvera.IFace.Cosi
       Ixvera.Proglibs.Ipc2.IntMarshaller.Encode(buffer.Writer, StubId, mConnectionHandler);
       Ixvera.Proglibs.Ipc2.ByteMarshaller.Encode(buffer.Writer, mModuleId, mConnectionHandler);
       // Method id 180 is GetDhcpExemptionEnabled.
-      Ixvera.Proglibs.Ipc2.IntMarshaller.Encode(buffer.Writer, 180, mConnectionHandler);
+      Ixvera.Proglibs.Ipc2.IntMarshaller.Encode(buffer.Writer, (int)FunctionID.IPSECCONFIGURATOR_GET_DHCP_EXEMPTION_ENABLED, mConnectionHandler);
 
       ByteStream returnBuffer = mConnectionHandler.Send(buffer, true);
       Ixvera.Proglibs.Dus.Dus.Assert(returnBuffer != null, "The connection was lost unexpectedly during method call but 'IPsecConfigurator.GetDhcpExemptionEnabled' has a return value or out params!");
@@ -545,7 +545,7 @@ namespace Ixvera.IFace.Cosi
       Ixvera.Proglibs.Ipc2.ByteMarshaller.Encode(buffer.Writer, mModuleId, mConnectionHandler);
       // Method id 181 is SetCipherCategory. Enum marshallers take no brokers, because no remote
       // references are involved.
-      Ixvera.Proglibs.Ipc2.IntMarshaller.Encode(buffer.Writer, 181, mConnectionHandler);
+      Ixvera.Proglibs.Ipc2.IntMarshaller.Encode(buffer.Writer, (int)FunctionID.IPSECCONFIGURATOR_SET_CIPHER_CATEGORY, mConnectionHandler);
       IPsecCipherCategoryMarshaller.Encode(buffer.Writer, category, mConnectionHandler);
 
       ByteStream replyBuffer = mConnectionHandler.Send(buffer, true);
@@ -565,7 +565,7 @@ namespace Ixvera.IFace.Cosi
       Ixvera.Proglibs.Ipc2.IntMarshaller.Encode(buffer.Writer, StubId, mConnectionHandler);
       Ixvera.Proglibs.Ipc2.ByteMarshaller.Encode(buffer.Writer, mModuleId, mConnectionHandler);
       // Method id 182 is GetCipherCategory.
-      Ixvera.Proglibs.Ipc2.IntMarshaller.Encode(buffer.Writer, 182, mConnectionHandler);
+      Ixvera.Proglibs.Ipc2.IntMarshaller.Encode(buffer.Writer, (int)FunctionID.IPSECCONFIGURATOR_GET_CIPHER_CATEGORY, mConnectionHandler);
 
       ByteStream returnBuffer = mConnectionHandler.Send(buffer, true);
       Ixvera.Proglibs.Dus.Dus.Assert(returnBuffer != null, "The connection was lost unexpectedly during method call but 'IPsecConfigurator.GetCipherCategory' has a return value or out params!");
@@ -589,7 +589,7 @@ namespace Ixvera.IFace.Cosi
       Ixvera.Proglibs.Ipc2.IntMarshaller.Encode(buffer.Writer, StubId, mConnectionHandler);
       Ixvera.Proglibs.Ipc2.ByteMarshaller.Encode(buffer.Writer, mModuleId, mConnectionHandler);
       // Method id 183 is SetNatTraversal.
-      Ixvera.Proglibs.Ipc2.IntMarshaller.Encode(buffer.Writer, 183, mConnectionHandler);
+      Ixvera.Proglibs.Ipc2.IntMarshaller.Encode(buffer.Writer, (int)FunctionID.IPSECCONFIGURATOR_SET_NAT_TRAVERSAL, mConnectionHandler);
       IPsecNatTraversalMarshaller.Encode(buffer.Writer, mode, mConnectionHandler);
 
       ByteStream replyBuffer = mConnectionHandler.Send(buffer, true);
@@ -609,7 +609,7 @@ namespace Ixvera.IFace.Cosi
       Ixvera.Proglibs.Ipc2.IntMarshaller.Encode(buffer.Writer, StubId, mConnectionHandler);
       Ixvera.Proglibs.Ipc2.ByteMarshaller.Encode(buffer.Writer, mModuleId, mConnectionHandler);
       // Method id 184 is GetNatTraversal, and it is the highest id this proxy sends.
-      Ixvera.Proglibs.Ipc2.IntMarshaller.Encode(buffer.Writer, 184, mConnectionHandler);
+      Ixvera.Proglibs.Ipc2.IntMarshaller.Encode(buffer.Writer, (int)FunctionID.IPSECCONFIGURATOR_GET_NAT_TRAVERSAL, mConnectionHandler);
 
       ByteStream returnBuffer = mConnectionHandler.Send(buffer, true);
       Ixvera.Proglibs.Dus.Dus.Assert(returnBuffer != null, "The connection was lost unexpectedly during method call but 'IPsecConfigurator.GetNatTraversal' has a return value or out params!");

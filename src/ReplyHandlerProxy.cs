@@ -53,7 +53,7 @@ namespace Ixvera.IFace.Cosi
 
 				ByteMarshaller.Encode(outStream.Writer, mModuleId, mConnectionHandler);
 				// 37 and 38 are the function codes the stub decodes as remove-ref and Done.
-				IntMarshaller.Encode(outStream.Writer, 37, mConnectionHandler);
+				IntMarshaller.Encode(outStream.Writer, (int)FunctionID.REPLYHANDLER__REMOVE_REF, mConnectionHandler);
 				IntMarshaller.Encode(outStream.Writer, mReferenceCount, mConnectionHandler);
 
 				var transmitted = mConnectionHandler.Send(outStream, true);
@@ -84,7 +84,7 @@ namespace Ixvera.IFace.Cosi
 			IntMarshaller.Encode(outStream.Writer, StubId, mConnectionHandler);
 
 			ByteMarshaller.Encode(outStream.Writer, mModuleId, mConnectionHandler);
-			IntMarshaller.Encode(outStream.Writer, 38, mConnectionHandler);
+			IntMarshaller.Encode(outStream.Writer, (int)FunctionID.REPLYHANDLER_DONE, mConnectionHandler);
 			var transmitted = mConnectionHandler.Send(outStream, true);
 			mConnectionHandler.Free(transmitted);
 			// Keeps the proxy from being finalized, which would release its references, while the

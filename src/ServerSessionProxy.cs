@@ -70,7 +70,7 @@ namespace Ixvera.IFace.Cosi
         ByteMarshaller.Encode(sendToServer.Writer, mModuleId, mConnectionHandler);
         // Method number 7 selects reference release on the stub. The method numbers in this class
         // must match the server's numbering exactly, or the call lands on the wrong member.
-        IntMarshaller.Encode(sendToServer.Writer, 7, mConnectionHandler);
+        IntMarshaller.Encode(sendToServer.Writer, (int)FunctionID.SERVERSESSION__REMOVE_REF, mConnectionHandler);
         // This sends the whole count, not 1. For example, a proxy handed out three times (1
         // initial + 2 increments) releases 3 in this single message.
         IntMarshaller.Encode(sendToServer.Writer, mReferenceCount, mConnectionHandler);
@@ -103,7 +103,7 @@ namespace Ixvera.IFace.Cosi
       var __sendToServer = mConnectionHandler.Allocate(__sizeOfRequest);
       IntMarshaller.Encode(__sendToServer.Writer, StubId, mConnectionHandler);
       ByteMarshaller.Encode(__sendToServer.Writer, mModuleId, mConnectionHandler);
-      IntMarshaller.Encode(__sendToServer.Writer, 8, mConnectionHandler);
+      IntMarshaller.Encode(__sendToServer.Writer, (int)FunctionID.SERVERSESSION_GET_SMART_CARDS_SERVER, mConnectionHandler);
       // The second argument to Send is always true in this class, so each call blocks for a reply
       // from the server.
       var __receivedReply = mConnectionHandler.Send(__sendToServer, true);
@@ -128,7 +128,7 @@ namespace Ixvera.IFace.Cosi
       var __sendToServer = mConnectionHandler.Allocate(__sizeOfRequest);
       IntMarshaller.Encode(__sendToServer.Writer, StubId, mConnectionHandler);
       ByteMarshaller.Encode(__sendToServer.Writer, mModuleId, mConnectionHandler);
-      IntMarshaller.Encode(__sendToServer.Writer, 9, mConnectionHandler);
+      IntMarshaller.Encode(__sendToServer.Writer, (int)FunctionID.SERVERSESSION_GET_WINDOWS_ACTIVATION_CONTROL, mConnectionHandler);
       var __receivedReply = mConnectionHandler.Send(__sendToServer, true);
       Dus.Assert(__receivedReply != null, "The connection was lost unexpectedly during method call but 'ServerSession.GetWindowsActivationControl' has a return value or out params!");
       IWindowsActivationControl valueReturned_ = WindowsActivationControlMarshaller.Decode(__receivedReply.Reader, mConnectionHandler, mBrokers);
@@ -143,7 +143,7 @@ namespace Ixvera.IFace.Cosi
       var __sendToServer = mConnectionHandler.Allocate(__sizeOfRequest);
       IntMarshaller.Encode(__sendToServer.Writer, StubId, mConnectionHandler);
       ByteMarshaller.Encode(__sendToServer.Writer, mModuleId, mConnectionHandler);
-      IntMarshaller.Encode(__sendToServer.Writer, 10, mConnectionHandler);
+      IntMarshaller.Encode(__sendToServer.Writer, (int)FunctionID.SERVERSESSION_GET_CONTROLLER_HARDWARE_INFORMATION, mConnectionHandler);
       var __receivedReply = mConnectionHandler.Send(__sendToServer, true);
       Dus.Assert(__receivedReply != null, "The connection was lost unexpectedly during method call but 'ServerSession.GetControllerHardwareInformation' has a return value or out params!");
       IControllerHardwareInformation valueReturned_ = ControllerHardwareInformationMarshaller.Decode(__receivedReply.Reader, mConnectionHandler, mBrokers);
@@ -158,7 +158,7 @@ namespace Ixvera.IFace.Cosi
       var __sendToServer = mConnectionHandler.Allocate(__sizeOfRequest);
       IntMarshaller.Encode(__sendToServer.Writer, StubId, mConnectionHandler);
       ByteMarshaller.Encode(__sendToServer.Writer, mModuleId, mConnectionHandler);
-      IntMarshaller.Encode(__sendToServer.Writer, 11, mConnectionHandler);
+      IntMarshaller.Encode(__sendToServer.Writer, (int)FunctionID.SERVERSESSION_GET_DATE_TIME_SETTINGS, mConnectionHandler);
       var __receivedReply = mConnectionHandler.Send(__sendToServer, true);
       Dus.Assert(__receivedReply != null, "The connection was lost unexpectedly during method call but 'ServerSession.GetDateTimeSettings' has a return value or out params!");
       IDateTimeSettings valueReturned_ = DateTimeSettingsMarshaller.Decode(__receivedReply.Reader, mConnectionHandler, mBrokers);
@@ -173,7 +173,7 @@ namespace Ixvera.IFace.Cosi
       var __sendToServer = mConnectionHandler.Allocate(__sizeOfRequest);
       IntMarshaller.Encode(__sendToServer.Writer, StubId, mConnectionHandler);
       ByteMarshaller.Encode(__sendToServer.Writer, mModuleId, mConnectionHandler);
-      IntMarshaller.Encode(__sendToServer.Writer, 12, mConnectionHandler);
+      IntMarshaller.Encode(__sendToServer.Writer, (int)FunctionID.SERVERSESSION_GET_FILESHARING_MANAGEMENT, mConnectionHandler);
       var __receivedReply = mConnectionHandler.Send(__sendToServer, true);
       Dus.Assert(__receivedReply != null, "The connection was lost unexpectedly during method call but 'ServerSession.GetFilesharingManagement' has a return value or out params!");
       IFilesharingManagement valueReturned_ = FilesharingManagementMarshaller.Decode(__receivedReply.Reader, mConnectionHandler, mBrokers);
@@ -195,7 +195,7 @@ namespace Ixvera.IFace.Cosi
       var __sendToServer = mConnectionHandler.Allocate(__sizeOfRequest);
       IntMarshaller.Encode(__sendToServer.Writer, StubId, mConnectionHandler);
       ByteMarshaller.Encode(__sendToServer.Writer, mModuleId, mConnectionHandler);
-      IntMarshaller.Encode(__sendToServer.Writer, 13, mConnectionHandler);
+      IntMarshaller.Encode(__sendToServer.Writer, (int)FunctionID.SERVERSESSION_GET_MASTER_DEVICE_IPADDRESS, mConnectionHandler);
       // Arguments follow the header in parameter order, and the server decodes them in that same
       // order.
       NetworkUsageMarshaller.Encode(__sendToServer.Writer, usage, mConnectionHandler);
@@ -216,7 +216,7 @@ namespace Ixvera.IFace.Cosi
       var __sendToServer = mConnectionHandler.Allocate(__sizeOfRequest);
       IntMarshaller.Encode(__sendToServer.Writer, StubId, mConnectionHandler);
       ByteMarshaller.Encode(__sendToServer.Writer, mModuleId, mConnectionHandler);
-      IntMarshaller.Encode(__sendToServer.Writer, 14, mConnectionHandler);
+      IntMarshaller.Encode(__sendToServer.Writer, (int)FunctionID.SERVERSESSION_GET_ADAPTER_IP_V4_SETTINGS, mConnectionHandler);
       NetworkUsageMarshaller.Encode(__sendToServer.Writer, usage, mConnectionHandler);
       var __receivedReply = mConnectionHandler.Send(__sendToServer, true);
       Dus.Assert(__receivedReply != null, "The connection was lost unexpectedly during method call but 'ServerSession.GetAdapterIpV4Settings' has a return value or out params!");
@@ -233,7 +233,7 @@ namespace Ixvera.IFace.Cosi
       var __sendToServer = mConnectionHandler.Allocate(__sizeOfRequest);
       IntMarshaller.Encode(__sendToServer.Writer, StubId, mConnectionHandler);
       ByteMarshaller.Encode(__sendToServer.Writer, mModuleId, mConnectionHandler);
-      IntMarshaller.Encode(__sendToServer.Writer, 15, mConnectionHandler);
+      IntMarshaller.Encode(__sendToServer.Writer, (int)FunctionID.SERVERSESSION_GET_MAC_ADDRESS, mConnectionHandler);
       NetworkUsageMarshaller.Encode(__sendToServer.Writer, usage, mConnectionHandler);
       var __receivedReply = mConnectionHandler.Send(__sendToServer, true);
       Dus.Assert(__receivedReply != null, "The connection was lost unexpectedly during method call but 'ServerSession.GetMacAddress' has a return value or out params!");
@@ -253,7 +253,7 @@ namespace Ixvera.IFace.Cosi
       var __sendToServer = mConnectionHandler.Allocate(__sizeOfRequest);
       IntMarshaller.Encode(__sendToServer.Writer, StubId, mConnectionHandler);
       ByteMarshaller.Encode(__sendToServer.Writer, mModuleId, mConnectionHandler);
-      IntMarshaller.Encode(__sendToServer.Writer, 16, mConnectionHandler);
+      IntMarshaller.Encode(__sendToServer.Writer, (int)FunctionID.SERVERSESSION_IS_LINKSTATUS_UP, mConnectionHandler);
       NetworkUsageMarshaller.Encode(__sendToServer.Writer, usage, mConnectionHandler);
       var __receivedReply = mConnectionHandler.Send(__sendToServer, true);
       Dus.Assert(__receivedReply != null, "The connection was lost unexpectedly during method call but 'ServerSession.IsLinkstatusUp' has a return value or out params!");
@@ -269,7 +269,7 @@ namespace Ixvera.IFace.Cosi
       var __sendToServer = mConnectionHandler.Allocate(__sizeOfRequest);
       IntMarshaller.Encode(__sendToServer.Writer, StubId, mConnectionHandler);
       ByteMarshaller.Encode(__sendToServer.Writer, mModuleId, mConnectionHandler);
-      IntMarshaller.Encode(__sendToServer.Writer, 17, mConnectionHandler);
+      IntMarshaller.Encode(__sendToServer.Writer, (int)FunctionID.SERVERSESSION_GET_NETWORK_SETTINGS, mConnectionHandler);
       var __receivedReply = mConnectionHandler.Send(__sendToServer, true);
       Dus.Assert(__receivedReply != null, "The connection was lost unexpectedly during method call but 'ServerSession.GetNetworkSettings' has a return value or out params!");
       INetworkSettings valueReturned_ = NetworkSettingsMarshaller.Decode(__receivedReply.Reader, mConnectionHandler, mBrokers);
@@ -284,7 +284,7 @@ namespace Ixvera.IFace.Cosi
       var __sendToServer = mConnectionHandler.Allocate(__sizeOfRequest);
       IntMarshaller.Encode(__sendToServer.Writer, StubId, mConnectionHandler);
       ByteMarshaller.Encode(__sendToServer.Writer, mModuleId, mConnectionHandler);
-      IntMarshaller.Encode(__sendToServer.Writer, 18, mConnectionHandler);
+      IntMarshaller.Encode(__sendToServer.Writer, (int)FunctionID.SERVERSESSION_GET_PRIVATE_NETWORK_SETTINGS, mConnectionHandler);
       var __receivedReply = mConnectionHandler.Send(__sendToServer, true);
       Dus.Assert(__receivedReply != null, "The connection was lost unexpectedly during method call but 'ServerSession.GetPrivateNetworkSettings' has a return value or out params!");
       IPrivateNetworkSettings valueReturned_ = PrivateNetworkSettingsMarshaller.Decode(__receivedReply.Reader, mConnectionHandler, mBrokers);
@@ -299,7 +299,7 @@ namespace Ixvera.IFace.Cosi
       var __sendToServer = mConnectionHandler.Allocate(__sizeOfRequest);
       IntMarshaller.Encode(__sendToServer.Writer, StubId, mConnectionHandler);
       ByteMarshaller.Encode(__sendToServer.Writer, mModuleId, mConnectionHandler);
-      IntMarshaller.Encode(__sendToServer.Writer, 19, mConnectionHandler);
+      IntMarshaller.Encode(__sendToServer.Writer, (int)FunctionID.SERVERSESSION_GET_PORT_CONTROL, mConnectionHandler);
       var __receivedReply = mConnectionHandler.Send(__sendToServer, true);
       Dus.Assert(__receivedReply != null, "The connection was lost unexpectedly during method call but 'ServerSession.GetPortControl' has a return value or out params!");
       IPortControl valueReturned_ = PortControlMarshaller.Decode(__receivedReply.Reader, mConnectionHandler, mBrokers);
@@ -314,7 +314,7 @@ namespace Ixvera.IFace.Cosi
       var __sendToServer = mConnectionHandler.Allocate(__sizeOfRequest);
       IntMarshaller.Encode(__sendToServer.Writer, StubId, mConnectionHandler);
       ByteMarshaller.Encode(__sendToServer.Writer, mModuleId, mConnectionHandler);
-      IntMarshaller.Encode(__sendToServer.Writer, 20, mConnectionHandler);
+      IntMarshaller.Encode(__sendToServer.Writer, (int)FunctionID.SERVERSESSION_GET_RESOURCE_INFORMATION, mConnectionHandler);
       var __receivedReply = mConnectionHandler.Send(__sendToServer, true);
       Dus.Assert(__receivedReply != null, "The connection was lost unexpectedly during method call but 'ServerSession.GetResourceInformation' has a return value or out params!");
       IResourceInformation valueReturned_ = ResourceInformationMarshaller.Decode(__receivedReply.Reader, mConnectionHandler, mBrokers);
@@ -329,7 +329,7 @@ namespace Ixvera.IFace.Cosi
       var __sendToServer = mConnectionHandler.Allocate(__sizeOfRequest);
       IntMarshaller.Encode(__sendToServer.Writer, StubId, mConnectionHandler);
       ByteMarshaller.Encode(__sendToServer.Writer, mModuleId, mConnectionHandler);
-      IntMarshaller.Encode(__sendToServer.Writer, 21, mConnectionHandler);
+      IntMarshaller.Encode(__sendToServer.Writer, (int)FunctionID.SERVERSESSION_GET_USB_CONTROL, mConnectionHandler);
       var __receivedReply = mConnectionHandler.Send(__sendToServer, true);
       Dus.Assert(__receivedReply != null, "The connection was lost unexpectedly during method call but 'ServerSession.GetUsbControl' has a return value or out params!");
       IUsbControl valueReturned_ = UsbControlMarshaller.Decode(__receivedReply.Reader, mConnectionHandler, mBrokers);
@@ -344,7 +344,7 @@ namespace Ixvera.IFace.Cosi
       var __sendToServer = mConnectionHandler.Allocate(__sizeOfRequest);
       IntMarshaller.Encode(__sendToServer.Writer, StubId, mConnectionHandler);
       ByteMarshaller.Encode(__sendToServer.Writer, mModuleId, mConnectionHandler);
-      IntMarshaller.Encode(__sendToServer.Writer, 22, mConnectionHandler);
+      IntMarshaller.Encode(__sendToServer.Writer, (int)FunctionID.SERVERSESSION_GET_SERVICE_CONTROL, mConnectionHandler);
       var __receivedReply = mConnectionHandler.Send(__sendToServer, true);
       Dus.Assert(__receivedReply != null, "The connection was lost unexpectedly during method call but 'ServerSession.GetServiceControl' has a return value or out params!");
       IServiceControl valueReturned_ = ServiceControlMarshaller.Decode(__receivedReply.Reader, mConnectionHandler, mBrokers);
@@ -362,7 +362,7 @@ namespace Ixvera.IFace.Cosi
       var __sendToServer = mConnectionHandler.Allocate(__sizeOfRequest);
       IntMarshaller.Encode(__sendToServer.Writer, StubId, mConnectionHandler);
       ByteMarshaller.Encode(__sendToServer.Writer, mModuleId, mConnectionHandler);
-      IntMarshaller.Encode(__sendToServer.Writer, 23, mConnectionHandler);
+      IntMarshaller.Encode(__sendToServer.Writer, (int)FunctionID.SERVERSESSION_REGISTER_RESOURCE_OBSERVER, mConnectionHandler);
       // The brokers are passed so the observer can be exported to the server as a callable object.
       ResourceNotificationsMarshaller.Encode(__sendToServer.Writer, observer, mConnectionHandler, mBrokers);
       var __receivedReply = mConnectionHandler.Send(__sendToServer, true);
@@ -382,7 +382,7 @@ namespace Ixvera.IFace.Cosi
       var __sendToServer = mConnectionHandler.Allocate(__sizeOfRequest);
       IntMarshaller.Encode(__sendToServer.Writer, StubId, mConnectionHandler);
       ByteMarshaller.Encode(__sendToServer.Writer, mModuleId, mConnectionHandler);
-      IntMarshaller.Encode(__sendToServer.Writer, 24, mConnectionHandler);
+      IntMarshaller.Encode(__sendToServer.Writer, (int)FunctionID.SERVERSESSION_REGISTER_USB_DRIVE_OBSERVER, mConnectionHandler);
       UsbDriveNotificationsMarshaller.Encode(__sendToServer.Writer, observer, mConnectionHandler, mBrokers);
       var __receivedReply = mConnectionHandler.Send(__sendToServer, true);
       mConnectionHandler.Free(__receivedReply);
@@ -399,7 +399,7 @@ namespace Ixvera.IFace.Cosi
       var __sendToServer = mConnectionHandler.Allocate(__sizeOfRequest);
       IntMarshaller.Encode(__sendToServer.Writer, StubId, mConnectionHandler);
       ByteMarshaller.Encode(__sendToServer.Writer, mModuleId, mConnectionHandler);
-      IntMarshaller.Encode(__sendToServer.Writer, 25, mConnectionHandler);
+      IntMarshaller.Encode(__sendToServer.Writer, (int)FunctionID.SERVERSESSION_IS_ENGINE_COMMAND_INTERFACE_UP, mConnectionHandler);
       var __receivedReply = mConnectionHandler.Send(__sendToServer, true);
       Dus.Assert(__receivedReply != null, "The connection was lost unexpectedly during method call but 'ServerSession.IsEngineCommandInterfaceUp' has a return value or out params!");
       Boolean valueReturned_ = BoolMarshaller.Decode(__receivedReply.Reader, mConnectionHandler);
@@ -417,7 +417,7 @@ namespace Ixvera.IFace.Cosi
       var __sendToServer = mConnectionHandler.Allocate(__sizeOfRequest);
       IntMarshaller.Encode(__sendToServer.Writer, StubId, mConnectionHandler);
       ByteMarshaller.Encode(__sendToServer.Writer, mModuleId, mConnectionHandler);
-      IntMarshaller.Encode(__sendToServer.Writer, 26, mConnectionHandler);
+      IntMarshaller.Encode(__sendToServer.Writer, (int)FunctionID.SERVERSESSION_UNREGISTER_CLIENT, mConnectionHandler);
       var __receivedReply = mConnectionHandler.Send(__sendToServer, true);
       mConnectionHandler.Free(__receivedReply);
       GC.KeepAlive(this);
@@ -429,7 +429,7 @@ namespace Ixvera.IFace.Cosi
       var __sendToServer = mConnectionHandler.Allocate(__sizeOfRequest);
       IntMarshaller.Encode(__sendToServer.Writer, StubId, mConnectionHandler);
       ByteMarshaller.Encode(__sendToServer.Writer, mModuleId, mConnectionHandler);
-      IntMarshaller.Encode(__sendToServer.Writer, 27, mConnectionHandler);
+      IntMarshaller.Encode(__sendToServer.Writer, (int)FunctionID.SERVERSESSION_GET_FIREWALL_CONTROL, mConnectionHandler);
       var __receivedReply = mConnectionHandler.Send(__sendToServer, true);
       Dus.Assert(__receivedReply != null, "The connection was lost unexpectedly during method call but 'ServerSession.GetFirewallControl' has a return value or out params!");
       IFirewall valueReturned_ = FirewallMarshaller.Decode(__receivedReply.Reader, mConnectionHandler, mBrokers);
@@ -444,7 +444,7 @@ namespace Ixvera.IFace.Cosi
       var __sendToServer = mConnectionHandler.Allocate(__sizeOfRequest);
       IntMarshaller.Encode(__sendToServer.Writer, StubId, mConnectionHandler);
       ByteMarshaller.Encode(__sendToServer.Writer, mModuleId, mConnectionHandler);
-      IntMarshaller.Encode(__sendToServer.Writer, 28, mConnectionHandler);
+      IntMarshaller.Encode(__sendToServer.Writer, (int)FunctionID.SERVERSESSION_GET_WEB_SERVER_CONTROL, mConnectionHandler);
       var __receivedReply = mConnectionHandler.Send(__sendToServer, true);
       Dus.Assert(__receivedReply != null, "The connection was lost unexpectedly during method call but 'ServerSession.GetWebServerControl' has a return value or out params!");
       IWebServer valueReturned_ = WebServerMarshaller.Decode(__receivedReply.Reader, mConnectionHandler, mBrokers);
@@ -459,7 +459,7 @@ namespace Ixvera.IFace.Cosi
       var __sendToServer = mConnectionHandler.Allocate(__sizeOfRequest);
       IntMarshaller.Encode(__sendToServer.Writer, StubId, mConnectionHandler);
       ByteMarshaller.Encode(__sendToServer.Writer, mModuleId, mConnectionHandler);
-      IntMarshaller.Encode(__sendToServer.Writer, 29, mConnectionHandler);
+      IntMarshaller.Encode(__sendToServer.Writer, (int)FunctionID.SERVERSESSION_GET_I_PSEC_CONFIGURATOR, mConnectionHandler);
       var __receivedReply = mConnectionHandler.Send(__sendToServer, true);
       Dus.Assert(__receivedReply != null, "The connection was lost unexpectedly during method call but 'ServerSession.GetIPsecConfigurator' has a return value or out params!");
       IIPsecConfigurator valueReturned_ = IPsecConfiguratorMarshaller.Decode(__receivedReply.Reader, mConnectionHandler, mBrokers);
@@ -474,7 +474,7 @@ namespace Ixvera.IFace.Cosi
       var __sendToServer = mConnectionHandler.Allocate(__sizeOfRequest);
       IntMarshaller.Encode(__sendToServer.Writer, StubId, mConnectionHandler);
       ByteMarshaller.Encode(__sendToServer.Writer, mModuleId, mConnectionHandler);
-      IntMarshaller.Encode(__sendToServer.Writer, 30, mConnectionHandler);
+      IntMarshaller.Encode(__sendToServer.Writer, (int)FunctionID.SERVERSESSION_GET_NAMESPACE_RESERVATION_CONFIGURATOR, mConnectionHandler);
       var __receivedReply = mConnectionHandler.Send(__sendToServer, true);
       Dus.Assert(__receivedReply != null, "The connection was lost unexpectedly during method call but 'ServerSession.GetNamespaceReservationConfigurator' has a return value or out params!");
       INamespaceReservationConfigurator valueReturned_ = NamespaceReservationConfiguratorMarshaller.Decode(__receivedReply.Reader, mConnectionHandler, mBrokers);
@@ -489,7 +489,7 @@ namespace Ixvera.IFace.Cosi
       var __sendToServer = mConnectionHandler.Allocate(__sizeOfRequest);
       IntMarshaller.Encode(__sendToServer.Writer, StubId, mConnectionHandler);
       ByteMarshaller.Encode(__sendToServer.Writer, mModuleId, mConnectionHandler);
-      IntMarshaller.Encode(__sendToServer.Writer, 31, mConnectionHandler);
+      IntMarshaller.Encode(__sendToServer.Writer, (int)FunctionID.SERVERSESSION_GET_NTP_CONTROL, mConnectionHandler);
       var __receivedReply = mConnectionHandler.Send(__sendToServer, true);
       Dus.Assert(__receivedReply != null, "The connection was lost unexpectedly during method call but 'ServerSession.GetNtpControl' has a return value or out params!");
       INtp valueReturned_ = NtpMarshaller.Decode(__receivedReply.Reader, mConnectionHandler, mBrokers);
@@ -504,7 +504,7 @@ namespace Ixvera.IFace.Cosi
       var __sendToServer = mConnectionHandler.Allocate(__sizeOfRequest);
       IntMarshaller.Encode(__sendToServer.Writer, StubId, mConnectionHandler);
       ByteMarshaller.Encode(__sendToServer.Writer, mModuleId, mConnectionHandler);
-      IntMarshaller.Encode(__sendToServer.Writer, 32, mConnectionHandler);
+      IntMarshaller.Encode(__sendToServer.Writer, (int)FunctionID.SERVERSESSION_GET_INTEGRITY_CHECK_CONTROL, mConnectionHandler);
       var __receivedReply = mConnectionHandler.Send(__sendToServer, true);
       Dus.Assert(__receivedReply != null, "The connection was lost unexpectedly during method call but 'ServerSession.GetIntegrityCheckControl' has a return value or out params!");
       IIntegrityCheck valueReturned_ = IntegrityCheckMarshaller.Decode(__receivedReply.Reader, mConnectionHandler, mBrokers);
@@ -519,7 +519,7 @@ namespace Ixvera.IFace.Cosi
       var __sendToServer = mConnectionHandler.Allocate(__sizeOfRequest);
       IntMarshaller.Encode(__sendToServer.Writer, StubId, mConnectionHandler);
       ByteMarshaller.Encode(__sendToServer.Writer, mModuleId, mConnectionHandler);
-      IntMarshaller.Encode(__sendToServer.Writer, 33, mConnectionHandler);
+      IntMarshaller.Encode(__sendToServer.Writer, (int)FunctionID.SERVERSESSION_GET_SECURE_CHANNEL_CONFIGURATOR, mConnectionHandler);
       var __receivedReply = mConnectionHandler.Send(__sendToServer, true);
       Dus.Assert(__receivedReply != null, "The connection was lost unexpectedly during method call but 'ServerSession.GetSecureChannelConfigurator' has a return value or out params!");
       ISecureChannelConfigurator valueReturned_ = SecureChannelConfiguratorMarshaller.Decode(__receivedReply.Reader, mConnectionHandler, mBrokers);
@@ -534,7 +534,7 @@ namespace Ixvera.IFace.Cosi
       var __sendToServer = mConnectionHandler.Allocate(__sizeOfRequest);
       IntMarshaller.Encode(__sendToServer.Writer, StubId, mConnectionHandler);
       ByteMarshaller.Encode(__sendToServer.Writer, mModuleId, mConnectionHandler);
-      IntMarshaller.Encode(__sendToServer.Writer, 34, mConnectionHandler);
+      IntMarshaller.Encode(__sendToServer.Writer, (int)FunctionID.SERVERSESSION_GET_CERTIFICATE_CONFIGURATOR, mConnectionHandler);
       var __receivedReply = mConnectionHandler.Send(__sendToServer, true);
       Dus.Assert(__receivedReply != null, "The connection was lost unexpectedly during method call but 'ServerSession.GetCertificateConfigurator' has a return value or out params!");
       ICertificateConfigurator valueReturned_ = CertificateConfiguratorMarshaller.Decode(__receivedReply.Reader, mConnectionHandler, mBrokers);
@@ -552,7 +552,7 @@ namespace Ixvera.IFace.Cosi
       var __sendToServer = mConnectionHandler.Allocate(__sizeOfRequest);
       IntMarshaller.Encode(__sendToServer.Writer, StubId, mConnectionHandler);
       ByteMarshaller.Encode(__sendToServer.Writer, mModuleId, mConnectionHandler);
-      IntMarshaller.Encode(__sendToServer.Writer, 35, mConnectionHandler);
+      IntMarshaller.Encode(__sendToServer.Writer, (int)FunctionID.SERVERSESSION_IS_LOGIN_REQUIRED_TO_VIEW_SETTINGS, mConnectionHandler);
       var __receivedReply = mConnectionHandler.Send(__sendToServer, true);
       Dus.Assert(__receivedReply != null, "The connection was lost unexpectedly during method call but 'ServerSession.IsLoginRequiredToViewSettings' has a return value or out params!");
       Boolean valueReturned_ = BoolMarshaller.Decode(__receivedReply.Reader, mConnectionHandler);
@@ -571,7 +571,7 @@ namespace Ixvera.IFace.Cosi
       var __sendToServer = mConnectionHandler.Allocate(__sizeOfRequest);
       IntMarshaller.Encode(__sendToServer.Writer, StubId, mConnectionHandler);
       ByteMarshaller.Encode(__sendToServer.Writer, mModuleId, mConnectionHandler);
-      IntMarshaller.Encode(__sendToServer.Writer, 36, mConnectionHandler);
+      IntMarshaller.Encode(__sendToServer.Writer, (int)FunctionID.SERVERSESSION_GET_CODEMETER_SERVER_ENABLED, mConnectionHandler);
       var __receivedReply = mConnectionHandler.Send(__sendToServer, true);
       Dus.Assert(__receivedReply != null, "The connection was lost unexpectedly during method call but 'ServerSession.GetCodemeterServerEnabled' has a return value or out params!");
       Boolean valueReturned_ = BoolMarshaller.Decode(__receivedReply.Reader, mConnectionHandler);

@@ -68,7 +68,7 @@ namespace Ixvera.IFace.Cosi {
         IntMarshaller.Encode(stream.Writer, StubId, mConnectionHandler);
         ByteMarshaller.Encode(stream.Writer, mModuleId, mConnectionHandler);
         // 161 is this interface's release call; the stub then reads the count.
-        IntMarshaller.Encode(stream.Writer, 161, mConnectionHandler);
+        IntMarshaller.Encode(stream.Writer, (int)FunctionID.WEBSERVER__REMOVE_REF, mConnectionHandler);
         IntMarshaller.Encode(stream.Writer, mReferenceCount, mConnectionHandler);
 
         ByteStream result = mConnectionHandler.Send(stream, true);
@@ -100,7 +100,7 @@ namespace Ixvera.IFace.Cosi {
       IntMarshaller.Encode(stream.Writer, StubId, mConnectionHandler);
       ByteMarshaller.Encode(stream.Writer, mModuleId, mConnectionHandler);
       // Must match WEBSERVER_ENABLE_APPLICATION in the stub's switch.
-      IntMarshaller.Encode(stream.Writer, 162, mConnectionHandler);
+      IntMarshaller.Encode(stream.Writer, (int)FunctionID.WEBSERVER_ENABLE_APPLICATION, mConnectionHandler);
   
       WebApplicationMarshaller.Encode(stream.Writer, app, mConnectionHandler);
   
@@ -120,7 +120,7 @@ namespace Ixvera.IFace.Cosi {
   
       IntMarshaller.Encode(stream.Writer, StubId, mConnectionHandler);
       ByteMarshaller.Encode(stream.Writer, mModuleId, mConnectionHandler);
-      IntMarshaller.Encode(stream.Writer, 163, mConnectionHandler);
+      IntMarshaller.Encode(stream.Writer, (int)FunctionID.WEBSERVER_DISABLE_APPLICATION, mConnectionHandler);
   
       WebApplicationMarshaller.Encode(stream.Writer, app, mConnectionHandler);
   
