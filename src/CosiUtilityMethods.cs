@@ -24,13 +24,13 @@ namespace Ixvera.IFace.Cosi {
 		/// come from the same snapshot.
 		/// </summary>
 		public static void Encode(BinaryWriter toSend, List<WindowsActivationPhoneNumber> windowsActivationPhoneNumberList, ConnectionHandler ch, IInterfaceBrokers brokers) {
-			var tmpmsg001 = new List<WindowsActivationPhoneNumber>(windowsActivationPhoneNumberList);
-			var tmpmsg002 = tmpmsg001.Count;
+			var snapshot = new List<WindowsActivationPhoneNumber>(windowsActivationPhoneNumberList);
+			var count = snapshot.Count;
 			// BinaryWriter writes this Int32 as 4 little-endian bytes, matching ReadInt32 in
 			// Decode.
-			toSend.Write(tmpmsg002);
-			foreach (var tmpmsg003 in tmpmsg001) {
-				WindowsActivationPhoneNumberMarshaller.Encode(toSend, tmpmsg003, ch, brokers);
+			toSend.Write(count);
+			foreach (var item in snapshot) {
+				WindowsActivationPhoneNumberMarshaller.Encode(toSend, item, ch, brokers);
 			}
 		}
 
@@ -39,17 +39,17 @@ namespace Ixvera.IFace.Cosi {
 		/// makes the reader throw EndOfStreamException.
 		/// </summary>
 		public static List<WindowsActivationPhoneNumber> Decode(BinaryReader data, ConnectionHandler ch, IInterfaceBrokers brokers) {
-			var tmpmsg004 = data.ReadInt32();
+			var count = data.ReadInt32();
 			// A negative count would make the loop run zero times without any error, so it is
 			// rejected. A count of zero yields an empty list.
-			if (tmpmsg004 < 0) {
+			if (count < 0) {
 				throw new InvalidDataException("Negative element count in list data.");
 			}
-			var tmpmsg005 = new List<WindowsActivationPhoneNumber>();
-			for (int tmpmsg006 = 0; tmpmsg006 < tmpmsg004; tmpmsg006++) {
-				tmpmsg005.Add(WindowsActivationPhoneNumberMarshaller.Decode(data, ch, brokers));
+			var list = new List<WindowsActivationPhoneNumber>();
+			for (int index = 0; index < count; index++) {
+				list.Add(WindowsActivationPhoneNumberMarshaller.Decode(data, ch, brokers));
 			}
-			return tmpmsg005;
+			return list;
 		}
 
 	}
@@ -74,11 +74,11 @@ namespace Ixvera.IFace.Cosi {
 		/// Each string is written by StringMarshaller, which takes no brokers argument.
 		/// </summary>
 		public static void Encode(BinaryWriter toSend, List<string> subjectAlternativeNames, ConnectionHandler ch, IInterfaceBrokers brokers) {
-			var tmpmsg001 = new List<string>(subjectAlternativeNames);
-			var tmpmsg002 = tmpmsg001.Count;
-			toSend.Write(tmpmsg002);
-			foreach (var tmpmsg003 in tmpmsg001) {
-				StringMarshaller.Encode(toSend, tmpmsg003, ch);
+			var snapshot = new List<string>(subjectAlternativeNames);
+			var count = snapshot.Count;
+			toSend.Write(count);
+			foreach (var item in snapshot) {
+				StringMarshaller.Encode(toSend, item, ch);
 			}
 		}
 
@@ -86,15 +86,15 @@ namespace Ixvera.IFace.Cosi {
 		/// Strings are read back in the order they were written.
 		/// </summary>
 		public static List<string> Decode(BinaryReader data, ConnectionHandler ch, IInterfaceBrokers brokers) {
-			var tmpmsg004 = data.ReadInt32();
-			if (tmpmsg004 < 0) {
+			var count = data.ReadInt32();
+			if (count < 0) {
 				throw new InvalidDataException("Negative element count in list data.");
 			}
-			var tmpmsg005 = new List<string>();
-			for (int tmpmsg006 = 0; tmpmsg006 < tmpmsg004; tmpmsg006++) {
-				tmpmsg005.Add(StringMarshaller.Decode(data, ch));
+			var list = new List<string>();
+			for (int index = 0; index < count; index++) {
+				list.Add(StringMarshaller.Decode(data, ch));
 			}
-			return tmpmsg005;
+			return list;
 		}
 
 	}
@@ -117,11 +117,11 @@ namespace Ixvera.IFace.Cosi {
 		/// count 2 and then the two encoded elements.
 		/// </summary>
 		public static void Encode(BinaryWriter toSend, List<CertificatePurpose> certificatePurposeList, ConnectionHandler ch, IInterfaceBrokers brokers) {
-			var tmpmsg001 = new List<CertificatePurpose>(certificatePurposeList);
-			var tmpmsg002 = tmpmsg001.Count;
-			toSend.Write(tmpmsg002);
-			foreach (var tmpmsg003 in tmpmsg001) {
-				CertificatePurposeMarshaller.Encode(toSend, tmpmsg003, ch);
+			var snapshot = new List<CertificatePurpose>(certificatePurposeList);
+			var count = snapshot.Count;
+			toSend.Write(count);
+			foreach (var item in snapshot) {
+				CertificatePurposeMarshaller.Encode(toSend, item, ch);
 			}
 		}
 
@@ -130,15 +130,15 @@ namespace Ixvera.IFace.Cosi {
 		/// list is misread.
 		/// </summary>
 		public static List<CertificatePurpose> Decode(BinaryReader data, ConnectionHandler ch, IInterfaceBrokers brokers) {
-			var tmpmsg004 = data.ReadInt32();
-			if (tmpmsg004 < 0) {
+			var count = data.ReadInt32();
+			if (count < 0) {
 				throw new InvalidDataException("Negative element count in list data.");
 			}
-			var tmpmsg005 = new List<CertificatePurpose>();
-			for (int tmpmsg006 = 0; tmpmsg006 < tmpmsg004; tmpmsg006++) {
-				tmpmsg005.Add(CertificatePurposeMarshaller.Decode(data, ch));
+			var list = new List<CertificatePurpose>();
+			for (int index = 0; index < count; index++) {
+				list.Add(CertificatePurposeMarshaller.Decode(data, ch));
 			}
-			return tmpmsg005;
+			return list;
 		}
 
 	}
@@ -157,24 +157,24 @@ namespace Ixvera.IFace.Cosi {
 		}
 
 		public static void Encode(BinaryWriter toSend, List<SubjectAlternativeName> subjectAlternativeNameList, ConnectionHandler ch, IInterfaceBrokers brokers) {
-			var tmpmsg001 = new List<SubjectAlternativeName>(subjectAlternativeNameList);
-			var tmpmsg002 = tmpmsg001.Count;
-			toSend.Write(tmpmsg002);
-			foreach (var tmpmsg003 in tmpmsg001) {
-				SubjectAlternativeNameMarshaller.Encode(toSend, tmpmsg003, ch, brokers);
+			var snapshot = new List<SubjectAlternativeName>(subjectAlternativeNameList);
+			var count = snapshot.Count;
+			toSend.Write(count);
+			foreach (var item in snapshot) {
+				SubjectAlternativeNameMarshaller.Encode(toSend, item, ch, brokers);
 			}
 		}
 
 		public static List<SubjectAlternativeName> Decode(BinaryReader data, ConnectionHandler ch, IInterfaceBrokers brokers) {
-			var tmpmsg004 = data.ReadInt32();
-			if (tmpmsg004 < 0) {
+			var count = data.ReadInt32();
+			if (count < 0) {
 				throw new InvalidDataException("Negative element count in list data.");
 			}
-			var tmpmsg005 = new List<SubjectAlternativeName>();
-			for (int tmpmsg006 = 0; tmpmsg006 < tmpmsg004; tmpmsg006++) {
-				tmpmsg005.Add(SubjectAlternativeNameMarshaller.Decode(data, ch, brokers));
+			var list = new List<SubjectAlternativeName>();
+			for (int index = 0; index < count; index++) {
+				list.Add(SubjectAlternativeNameMarshaller.Decode(data, ch, brokers));
 			}
-			return tmpmsg005;
+			return list;
 		}
 
 	}
@@ -195,24 +195,24 @@ namespace Ixvera.IFace.Cosi {
 		/// Output order follows the order of the input list.
 		/// </summary>
 		public static void Encode(BinaryWriter toSend, List<SmartCardLoginProblem> smartCardLoginProblemList, ConnectionHandler ch, IInterfaceBrokers brokers) {
-			var tmpmsg001 = new List<SmartCardLoginProblem>(smartCardLoginProblemList);
-			var tmpmsg002 = tmpmsg001.Count;
-			toSend.Write(tmpmsg002);
-			foreach (var tmpmsg003 in tmpmsg001) {
-				SmartCardLoginProblemMarshaller.Encode(toSend, tmpmsg003, ch);
+			var snapshot = new List<SmartCardLoginProblem>(smartCardLoginProblemList);
+			var count = snapshot.Count;
+			toSend.Write(count);
+			foreach (var item in snapshot) {
+				SmartCardLoginProblemMarshaller.Encode(toSend, item, ch);
 			}
 		}
 
 		public static List<SmartCardLoginProblem> Decode(BinaryReader data, ConnectionHandler ch, IInterfaceBrokers brokers) {
-			var tmpmsg004 = data.ReadInt32();
-			if (tmpmsg004 < 0) {
+			var count = data.ReadInt32();
+			if (count < 0) {
 				throw new InvalidDataException("Negative element count in list data.");
 			}
-			var tmpmsg005 = new List<SmartCardLoginProblem>();
-			for (int tmpmsg006 = 0; tmpmsg006 < tmpmsg004; tmpmsg006++) {
-				tmpmsg005.Add(SmartCardLoginProblemMarshaller.Decode(data, ch));
+			var list = new List<SmartCardLoginProblem>();
+			for (int index = 0; index < count; index++) {
+				list.Add(SmartCardLoginProblemMarshaller.Decode(data, ch));
 			}
-			return tmpmsg005;
+			return list;
 		}
 
 	}
@@ -230,11 +230,11 @@ namespace Ixvera.IFace.Cosi {
 		}
 
 		public static void Encode(BinaryWriter toSend, List<Certificate> certificateList, ConnectionHandler ch, IInterfaceBrokers brokers) {
-			var tmpmsg001 = new List<Certificate>(certificateList);
-			var tmpmsg002 = tmpmsg001.Count;
-			toSend.Write(tmpmsg002);
-			foreach (var tmpmsg003 in tmpmsg001) {
-				CertificateMarshaller.Encode(toSend, tmpmsg003, ch, brokers);
+			var snapshot = new List<Certificate>(certificateList);
+			var count = snapshot.Count;
+			toSend.Write(count);
+			foreach (var item in snapshot) {
+				CertificateMarshaller.Encode(toSend, item, ch, brokers);
 			}
 		}
 
@@ -242,16 +242,16 @@ namespace Ixvera.IFace.Cosi {
 		/// The decoded list is newly allocated and contains exactly the counted number of elements.
 		/// </summary>
 		public static List<Certificate> Decode(BinaryReader data, ConnectionHandler ch, IInterfaceBrokers brokers) {
-			var tmpmsg004 = data.ReadInt32();
-			if (tmpmsg004 < 0) {
+			var count = data.ReadInt32();
+			if (count < 0) {
 				throw new InvalidDataException("Negative element count in list data.");
 			}
-			var tmpmsg005 = new List<Certificate>();
-			for (int tmpmsg006 = 0; tmpmsg006 < tmpmsg004; tmpmsg006++) {
+			var list = new List<Certificate>();
+			for (int index = 0; index < count; index++) {
 
-				tmpmsg005.Add(CertificateMarshaller.Decode(data, ch, brokers));
+				list.Add(CertificateMarshaller.Decode(data, ch, brokers));
 			}
-			return tmpmsg005;
+			return list;
 		}
 
 	}
@@ -270,24 +270,24 @@ namespace Ixvera.IFace.Cosi {
 		}
 
 		public static void Encode(BinaryWriter toSend, List<ExtendedCertificate> extendedCertificateList, ConnectionHandler ch, IInterfaceBrokers brokers) {
-			var tmpmsg001 = new List<ExtendedCertificate>(extendedCertificateList);
-			var tmpmsg002 = tmpmsg001.Count;
-			toSend.Write(tmpmsg002);
-			foreach (var tmpmsg003 in tmpmsg001) {
-				ExtendedCertificateMarshaller.Encode(toSend, tmpmsg003, ch, brokers);
+			var snapshot = new List<ExtendedCertificate>(extendedCertificateList);
+			var count = snapshot.Count;
+			toSend.Write(count);
+			foreach (var item in snapshot) {
+				ExtendedCertificateMarshaller.Encode(toSend, item, ch, brokers);
 			}
 		}
 
 		public static List<ExtendedCertificate> Decode(BinaryReader data, ConnectionHandler ch, IInterfaceBrokers brokers) {
-			var tmpmsg004 = data.ReadInt32();
-			if (tmpmsg004 < 0) {
+			var count = data.ReadInt32();
+			if (count < 0) {
 				throw new InvalidDataException("Negative element count in list data.");
 			}
-			var tmpmsg005 = new List<ExtendedCertificate>();
-			for (int tmpmsg006 = 0; tmpmsg006 < tmpmsg004; tmpmsg006++) {
-				tmpmsg005.Add(ExtendedCertificateMarshaller.Decode(data, ch, brokers));
+			var list = new List<ExtendedCertificate>();
+			for (int index = 0; index < count; index++) {
+				list.Add(ExtendedCertificateMarshaller.Decode(data, ch, brokers));
 			}
-			return tmpmsg005;
+			return list;
 		}
 
 	}
@@ -305,24 +305,24 @@ namespace Ixvera.IFace.Cosi {
 		}
 
 		public static void Encode(BinaryWriter toSend, List<CertificateChainDetail> certificateChainDetailList, ConnectionHandler ch, IInterfaceBrokers brokers) {
-			var tmpmsg001 = new List<CertificateChainDetail>(certificateChainDetailList);
-			var tmpmsg002 = tmpmsg001.Count;
-			toSend.Write(tmpmsg002);
-			foreach (var tmpmsg003 in tmpmsg001) {
-				CertificateChainDetailMarshaller.Encode(toSend, tmpmsg003, ch, brokers);
+			var snapshot = new List<CertificateChainDetail>(certificateChainDetailList);
+			var count = snapshot.Count;
+			toSend.Write(count);
+			foreach (var item in snapshot) {
+				CertificateChainDetailMarshaller.Encode(toSend, item, ch, brokers);
 			}
 		}
 
 		public static List<CertificateChainDetail> Decode(BinaryReader data, ConnectionHandler ch, IInterfaceBrokers brokers) {
-			var tmpmsg004 = data.ReadInt32();
-			if (tmpmsg004 < 0) {
+			var count = data.ReadInt32();
+			if (count < 0) {
 				throw new InvalidDataException("Negative element count in list data.");
 			}
-			var tmpmsg005 = new List<CertificateChainDetail>();
-			for (int tmpmsg006 = 0; tmpmsg006 < tmpmsg004; tmpmsg006++) {
-				tmpmsg005.Add(CertificateChainDetailMarshaller.Decode(data, ch, brokers));
+			var list = new List<CertificateChainDetail>();
+			for (int index = 0; index < count; index++) {
+				list.Add(CertificateChainDetailMarshaller.Decode(data, ch, brokers));
 			}
-			return tmpmsg005;
+			return list;
 		}
 
 	}
@@ -340,11 +340,11 @@ namespace Ixvera.IFace.Cosi {
 		}
 
 		public static void Encode(BinaryWriter toSend, List<IPsecRule> iPsecRuleList, ConnectionHandler ch, IInterfaceBrokers brokers) {
-			var tmpmsg001 = new List<IPsecRule>(iPsecRuleList);
-			var tmpmsg002 = tmpmsg001.Count;
-			toSend.Write(tmpmsg002);
-			foreach (var tmpmsg003 in tmpmsg001) {
-				IPsecRuleMarshaller.Encode(toSend, tmpmsg003, ch, brokers);
+			var snapshot = new List<IPsecRule>(iPsecRuleList);
+			var count = snapshot.Count;
+			toSend.Write(count);
+			foreach (var item in snapshot) {
+				IPsecRuleMarshaller.Encode(toSend, item, ch, brokers);
 			}
 		}
 
@@ -352,15 +352,15 @@ namespace Ixvera.IFace.Cosi {
 		/// A negative count is rejected before any element is read.
 		/// </summary>
 		public static List<IPsecRule> Decode(BinaryReader data, ConnectionHandler ch, IInterfaceBrokers brokers) {
-			var tmpmsg004 = data.ReadInt32();
-			if (tmpmsg004 < 0) {
+			var count = data.ReadInt32();
+			if (count < 0) {
 				throw new InvalidDataException("Negative element count in list data.");
 			}
-			var tmpmsg005 = new List<IPsecRule>();
-			for (int tmpmsg006 = 0; tmpmsg006 < tmpmsg004; tmpmsg006++) {
-				tmpmsg005.Add(IPsecRuleMarshaller.Decode(data, ch, brokers));
+			var list = new List<IPsecRule>();
+			for (int index = 0; index < count; index++) {
+				list.Add(IPsecRuleMarshaller.Decode(data, ch, brokers));
 			}
-			return tmpmsg005;
+			return list;
 		}
 
 	}

@@ -1,4 +1,4 @@
-using dus = Ixvera.Proglibs.Dus.Dus;
+using Dus = Ixvera.Proglibs.Dus.Dus;
 using Int32Marshaller = Ixvera.Proglibs.Ipc2.IntMarshaller;
 using ByteMarshaller = Ixvera.Proglibs.Ipc2.ByteMarshaller;
 using ByteStream = Ixvera.Proglibs.Ipc2.ByteStream;
@@ -76,12 +76,12 @@ internal class InstallCertificateReplyHandlerStub : IStub
         ch.Free(data);
         Instance.Done(result1, nofFoundRootCertificates1, nofFoundIntermediateCertificates1, nofFoundIdentityCertificates1, nofInstalledRootCertificates1, nofInstalledIntermediateCertificates1, nofInstalledIdentityCertificates1);
         // The reply is empty; the proxy frees it unread.
-        int sizeSPKTKT = 0;
-        sendstream = ch.Allocate(sizeSPKTKT);
+        int replySize = 0;
+        sendstream = ch.Allocate(replySize);
         break;
       default:
         // An unknown method id is fatal, and sendstream stays null.
-        dus.Fatal("Unsupported method: " + functionID);
+        Dus.Fatal("Unsupported method: " + functionID);
         break;      
     }
     return sendstream;
@@ -96,7 +96,7 @@ internal class InstallCertificateReplyHandlerStub : IStub
   {
     mReferenceCount-=amount;
     // A decrease larger than the count held means proxy and stub disagree on references.
-    dus.Assert(mReferenceCount>=0, "Negative reference count");
+    Dus.Assert(mReferenceCount>=0, "Negative reference count");
     return mReferenceCount;
   }
 

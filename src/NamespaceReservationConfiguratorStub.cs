@@ -44,7 +44,7 @@ namespace Ixvera.IFace.Cosi
 			ByteStream retValue = null;
 			
 			// Retrieve which object this call is for
-			byte subModaleId = ByteMarshaller.Decode(data.Reader, ch);
+			byte moduleId = ByteMarshaller.Decode(data.Reader, ch);
 			// Retrieve the method id
 			int methodId = IntMarshaller.Decode(data.Reader, ch);
 			FunctionID functionID = (FunctionID)methodId;

@@ -87,10 +87,10 @@ namespace Ixvera.IFace.Cosi
                     Instance.Subscribe(clientName, observer);
                     //Sync IPC call, the caller is assumed to await the result.
                     //Macro CORBA_NowDones
-                    int intTmpNet0 = 0;
+                    int replySize = 0;
                     // Void methods still answer with an empty stream, because the proxy sends
                     // synchronously and blocks until a reply arrives.
-                    byteStreamReturnValue = ch.Allocate(intTmpNet0);
+                    byteStreamReturnValue = ch.Allocate(replySize);
                     break;
                 }
                 case FunctionID.NETWORKADAPTER_UNSUBSCRIBE:
@@ -101,8 +101,8 @@ namespace Ixvera.IFace.Cosi
                     Instance.Unsubscribe(observer);
                     //Sync IPC call, the caller is assumed to await the result.
                     //Macro CORBA_NowDones
-                    int intTmpNet1 = 0;
-                    byteStreamReturnValue = ch.Allocate(intTmpNet1);
+                    int replySize = 0;
+                    byteStreamReturnValue = ch.Allocate(replySize);
                     break;
                 }
                 case FunctionID.NETWORKADAPTER_GET_NAME:
@@ -112,11 +112,11 @@ namespace Ixvera.IFace.Cosi
                     string result = Instance.GetName();
                     //Sync IPC call, the caller is assumed to await the result.
                     //Macro CORBA_NowDones
-                    int intTmpNet2 = 0;
+                    int replySize = 0;
                     // The reply is sized exactly to the encoded string, with no header, because
                     // the proxy decodes the result straight from the start of the stream.
-                    intTmpNet2 += StringMarshaller.SizeOf(result);
-                    byteStreamReturnValue = ch.Allocate(intTmpNet2);
+                    replySize += StringMarshaller.SizeOf(result);
+                    byteStreamReturnValue = ch.Allocate(replySize);
                     Ixvera.Proglibs.Ipc2.StringMarshaller.Encode(byteStreamReturnValue.Writer, result, ch);
                     break;
                 }
@@ -126,9 +126,9 @@ namespace Ixvera.IFace.Cosi
                     string result = Instance.GetMacAddress();
                     //Sync IPC call, the caller is assumed to await the result.
                     //Macro CORBA_NowDones
-                    int intTmpNet3 = 0;
-                    intTmpNet3 += StringMarshaller.SizeOf(result);
-                    byteStreamReturnValue = ch.Allocate(intTmpNet3);
+                    int replySize = 0;
+                    replySize += StringMarshaller.SizeOf(result);
+                    byteStreamReturnValue = ch.Allocate(replySize);
                     Ixvera.Proglibs.Ipc2.StringMarshaller.Encode(byteStreamReturnValue.Writer, result, ch);
                     break;
                 }
@@ -138,9 +138,9 @@ namespace Ixvera.IFace.Cosi
                     Ixvera.IFace.Cosi.LinkInfo result = Instance.GetLinkInfo();
                     //Sync IPC call, the caller is assumed to await the result.
                     //Macro CORBA_NowDones
-                    int intTmpNet4 = 0;
-                    intTmpNet4 += Ixvera.IFace.Cosi.LinkInfoMarshaller.SizeOf(result);
-                    byteStreamReturnValue = ch.Allocate(intTmpNet4);
+                    int replySize = 0;
+                    replySize += Ixvera.IFace.Cosi.LinkInfoMarshaller.SizeOf(result);
+                    byteStreamReturnValue = ch.Allocate(replySize);
                     Ixvera.IFace.Cosi.LinkInfoMarshaller.Encode(byteStreamReturnValue.Writer, result, ch, mBrokers);
                     break;
                 }
@@ -152,8 +152,8 @@ namespace Ixvera.IFace.Cosi
                     Instance.SetLinkInfo(info);
                     //Sync IPC call, the caller is assumed to await the result.
                     //Macro CORBA_NowDones
-                    int intTmpNet5 = 0;
-                    byteStreamReturnValue = ch.Allocate(intTmpNet5);
+                    int replySize = 0;
+                    byteStreamReturnValue = ch.Allocate(replySize);
                     break;
                 }
                 case FunctionID.NETWORKADAPTER_GET_IP_SETTINGS:
@@ -162,9 +162,9 @@ namespace Ixvera.IFace.Cosi
                     Ixvera.IFace.Cosi.IpSettings result = Instance.GetIpSettings();
                     //Sync IPC call, the caller is assumed to await the result.
                     //Macro CORBA_NowDones
-                    int intTmpNet6 = 0;
-                    intTmpNet6 += Ixvera.IFace.Cosi.IpSettingsMarshaller.SizeOf(result);
-                    byteStreamReturnValue = ch.Allocate(intTmpNet6);
+                    int replySize = 0;
+                    replySize += Ixvera.IFace.Cosi.IpSettingsMarshaller.SizeOf(result);
+                    byteStreamReturnValue = ch.Allocate(replySize);
                     Ixvera.IFace.Cosi.IpSettingsMarshaller.Encode(byteStreamReturnValue.Writer, result, ch, mBrokers);
                     break;
                 }
@@ -176,8 +176,8 @@ namespace Ixvera.IFace.Cosi
                     Instance.SetIpSettings(settings);
                     //Sync IPC call, the caller is assumed to await the result.
                     //Macro CORBA_NowDones
-                    int intTmpNet7 = 0;
-                    byteStreamReturnValue = ch.Allocate(intTmpNet7);
+                    int replySize = 0;
+                    byteStreamReturnValue = ch.Allocate(replySize);
                     break;
                 }
                 case FunctionID.NETWORKADAPTER_SET_IPV6_ENABLED:
@@ -188,8 +188,8 @@ namespace Ixvera.IFace.Cosi
                     Instance.SetIpV6Enabled(ipv6Enabled);
                     //Sync IPC call, the caller is assumed to await the result.
                     //Macro CORBA_NowDones
-                    int intTmpNet8 = 0;
-                    byteStreamReturnValue = ch.Allocate(intTmpNet8);
+                    int replySize = 0;
+                    byteStreamReturnValue = ch.Allocate(replySize);
                     break;
                 }
                 case FunctionID.NETWORKADAPTER_GET_IPV6_ENABLED:
@@ -198,9 +198,9 @@ namespace Ixvera.IFace.Cosi
                     bool result = Instance.GetIpV6Enabled();
                     //Sync IPC call, the caller is assumed to await the result.
                     //Macro CORBA_NowDones
-                    int intTmpNet9 = 0;
-                    intTmpNet9 += Ixvera.Proglibs.Ipc2.BoolMarshaller.SizeOf(result);
-                    byteStreamReturnValue = ch.Allocate(intTmpNet9);
+                    int replySize = 0;
+                    replySize += Ixvera.Proglibs.Ipc2.BoolMarshaller.SizeOf(result);
+                    byteStreamReturnValue = ch.Allocate(replySize);
                     Ixvera.Proglibs.Ipc2.BoolMarshaller.Encode(byteStreamReturnValue.Writer, result, ch);
                     break;
                 }
@@ -210,9 +210,9 @@ namespace Ixvera.IFace.Cosi
                     Ixvera.IFace.Cosi.IpV6Settings result = Instance.GetIpV6Settings();
                     //Sync IPC call, the caller is assumed to await the result.
                     //Macro CORBA_NowDones
-                    int intTmpNet10 = 0;
-                    intTmpNet10 += Ixvera.IFace.Cosi.IpV6SettingsMarshaller.SizeOf(result);
-                    byteStreamReturnValue = ch.Allocate(intTmpNet10);
+                    int replySize = 0;
+                    replySize += Ixvera.IFace.Cosi.IpV6SettingsMarshaller.SizeOf(result);
+                    byteStreamReturnValue = ch.Allocate(replySize);
                     Ixvera.IFace.Cosi.IpV6SettingsMarshaller.Encode(byteStreamReturnValue.Writer, result, ch, mBrokers);
                     break;
                 }
@@ -224,8 +224,8 @@ namespace Ixvera.IFace.Cosi
                     Instance.SetIpV6Settings(settings);
                     //Sync IPC call, the caller is assumed to await the result.
                     //Macro CORBA_NowDones
-                    int intTmpNet11 = 0;
-                    byteStreamReturnValue = ch.Allocate(intTmpNet11);
+                    int replySize = 0;
+                    byteStreamReturnValue = ch.Allocate(replySize);
                     break;
                 }
                 case FunctionID.NETWORKADAPTER_TEST_NETWORK_CONNECTION:
@@ -239,8 +239,8 @@ namespace Ixvera.IFace.Cosi
                     // returns.
                     Instance.TestNetworkConnection(ipAddress, testReply);
                     //Sync IPC call, the caller is assumed to await the result.
-                    int intTmpNet12 = 0;
-                    byteStreamReturnValue = ch.Allocate(intTmpNet12);
+                    int replySize = 0;
+                    byteStreamReturnValue = ch.Allocate(replySize);
                     break;
                 }
                 case FunctionID.NETWORKADAPTER_VALIDATE_DOT_ONE_X:
@@ -250,8 +250,8 @@ namespace Ixvera.IFace.Cosi
                     ch.Free(data);
                     Instance.ValidateDotOneX(testReply);
                     //Sync IPC call, the caller is assumed to await the result.
-                    int intTmpNet13 = 0;
-                    byteStreamReturnValue = ch.Allocate(intTmpNet13);
+                    int replySize = 0;
+                    byteStreamReturnValue = ch.Allocate(replySize);
                     break;
                 }
                 case FunctionID.NETWORKADAPTER_TEST_LPR_SUBMISSION:
@@ -263,8 +263,8 @@ namespace Ixvera.IFace.Cosi
                     ch.Free(data);
                     Instance.TestLprSubmission(jobOwner, testReply);
                     //Sync IPC call, the caller is assumed to await the result.
-                    int intTmpNet14 = 0;
-                    byteStreamReturnValue = ch.Allocate(intTmpNet14);
+                    int replySize = 0;
+                    byteStreamReturnValue = ch.Allocate(replySize);
                     break;
                 }
                 // An unknown function id is fatal. If it were not, the caller would get a null
