@@ -1,4 +1,4 @@
-using dus = Ixvera.Proglibs.Dus.Dus;
+using Dus = Ixvera.Proglibs.Dus.Dus;
 using Int32Marshaller = Ixvera.Proglibs.Ipc2.IntMarshaller;
 using ByteMarshaller = Ixvera.Proglibs.Ipc2.ByteMarshaller;
 using ByteStream = Ixvera.Proglibs.Ipc2.ByteStream;
@@ -71,7 +71,7 @@ internal class DeleteTrustedCertificatesReplyHandlerStub : IStub
         break;
       default:
         // An unknown method id is fatal, and sendstream stays null.
-        dus.Fatal("Unsupported method: " + functionID);
+        Dus.Fatal("Unsupported method: " + functionID);
         break;      
     }
     return sendstream;
@@ -86,7 +86,7 @@ internal class DeleteTrustedCertificatesReplyHandlerStub : IStub
   {
     mReferenceCount-=amount;
     // A negative count means more releases than references.
-    dus.Assert(mReferenceCount>=0, "Negative reference count");
+    Dus.Assert(mReferenceCount>=0, "Negative reference count");
     return mReferenceCount;
   }
 

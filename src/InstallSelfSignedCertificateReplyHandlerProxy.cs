@@ -1,4 +1,4 @@
-using dus = Ixvera.Proglibs.Dus.Dus;
+using Dus = Ixvera.Proglibs.Dus.Dus;
 using Int32Marshaller = Ixvera.Proglibs.Ipc2.IntMarshaller;
 using ByteMarshaller = Ixvera.Proglibs.Ipc2.ByteMarshaller;
 using ByteStream = Ixvera.Proglibs.Ipc2.ByteStream;
