@@ -119,7 +119,6 @@ namespace Ixvera.IFace.Cosi
             Ixvera.Proglibs.Ipc2.ByteStream byteStreamB = mConnectionHandler.Send(byteStreamA, true);
             // This call does not check the reply for null, because there is no result to decode.
             mConnectionHandler.Free(byteStreamB);
-            //Macro CORBA_NowDones
             System.GC.KeepAlive(observer);
             // Both objects are kept reachable until the synchronous send returns. Otherwise the
             // finalizer could release this proxy in the middle of a call.
@@ -142,7 +141,6 @@ namespace Ixvera.IFace.Cosi
             Ixvera.IFace.Cosi.NetworkStatusNotificationsMarshaller.Encode(byteStreamA.Writer, observer, mConnectionHandler, mBrokers);
             Ixvera.Proglibs.Ipc2.ByteStream byteStreamB = mConnectionHandler.Send(byteStreamA, true);
             mConnectionHandler.Free(byteStreamB);
-            //Macro CORBA_NowDones
             System.GC.KeepAlive(observer);
             System.GC.KeepAlive(this);
         }
@@ -166,7 +164,6 @@ namespace Ixvera.IFace.Cosi
             result = Ixvera.Proglibs.Ipc2.StringMarshaller.Decode(byteStreamB.Reader, mConnectionHandler);
             // The reply stream is freed only after decoding, because the result is read out of it.
             mConnectionHandler.Free(byteStreamB);
-            //Macro CORBA_NowDones
             System.GC.KeepAlive(this);
             return result;
         }
@@ -184,7 +181,6 @@ namespace Ixvera.IFace.Cosi
             Ixvera.Proglibs.Dus.Dus.Assert(null != byteStreamB, "The connection was lost unexpectedly during method call but 'NetworkAdapter.GetMacAddress' has a return value or out params!");
             result = Ixvera.Proglibs.Ipc2.StringMarshaller.Decode(byteStreamB.Reader, mConnectionHandler);
             mConnectionHandler.Free(byteStreamB);
-            //Macro CORBA_NowDones
             System.GC.KeepAlive(this);
             return result;
         }
@@ -206,7 +202,6 @@ namespace Ixvera.IFace.Cosi
             Ixvera.Proglibs.Dus.Dus.Assert(null != byteStreamB, "The connection was lost unexpectedly during method call but 'NetworkAdapter.GetLinkInfo' has a return value or out params!");
             result = Ixvera.IFace.Cosi.LinkInfoMarshaller.Decode(byteStreamB.Reader, mConnectionHandler, mBrokers);
             mConnectionHandler.Free(byteStreamB);
-            //Macro CORBA_NowDones
             System.GC.KeepAlive(this);
             return result;
         }
@@ -227,7 +222,6 @@ namespace Ixvera.IFace.Cosi
             Ixvera.IFace.Cosi.LinkInfoMarshaller.Encode(byteStreamA.Writer, info, mConnectionHandler, mBrokers);
             Ixvera.Proglibs.Ipc2.ByteStream byteStreamB = mConnectionHandler.Send(byteStreamA, true);
             mConnectionHandler.Free(byteStreamB);
-            //Macro CORBA_NowDones
             System.GC.KeepAlive(this);
         }
 
@@ -244,7 +238,6 @@ namespace Ixvera.IFace.Cosi
             Ixvera.Proglibs.Dus.Dus.Assert(null != byteStreamB, "The connection was lost unexpectedly during method call but 'NetworkAdapter.GetIpSettings' has a return value or out params!");
             result = Ixvera.IFace.Cosi.IpSettingsMarshaller.Decode(byteStreamB.Reader, mConnectionHandler, mBrokers);
             mConnectionHandler.Free(byteStreamB);
-            //Macro CORBA_NowDones
             System.GC.KeepAlive(this);
             return result;
         }
@@ -261,7 +254,6 @@ namespace Ixvera.IFace.Cosi
             Ixvera.IFace.Cosi.IpSettingsMarshaller.Encode(byteStreamA.Writer, settings, mConnectionHandler, mBrokers);
             Ixvera.Proglibs.Ipc2.ByteStream byteStreamB = mConnectionHandler.Send(byteStreamA, true);
             mConnectionHandler.Free(byteStreamB);
-            //Macro CORBA_NowDones
             System.GC.KeepAlive(this);
         }
 
@@ -281,7 +273,6 @@ namespace Ixvera.IFace.Cosi
             Ixvera.Proglibs.Ipc2.BoolMarshaller.Encode(byteStreamA.Writer, ipv6Enabled, mConnectionHandler);
             Ixvera.Proglibs.Ipc2.ByteStream byteStreamB = mConnectionHandler.Send(byteStreamA, true);
             mConnectionHandler.Free(byteStreamB);
-            //Macro CORBA_NowDones
             System.GC.KeepAlive(this);
         }
 
@@ -298,7 +289,6 @@ namespace Ixvera.IFace.Cosi
             Ixvera.Proglibs.Dus.Dus.Assert(null != byteStreamB, "The connection was lost unexpectedly during method call but 'NetworkAdapter.GetIpV6Enabled' has a return value or out params!");
             result = Ixvera.Proglibs.Ipc2.BoolMarshaller.Decode(byteStreamB.Reader, mConnectionHandler);
             mConnectionHandler.Free(byteStreamB);
-            //Macro CORBA_NowDones
             System.GC.KeepAlive(this);
             return result;
         }
@@ -316,7 +306,6 @@ namespace Ixvera.IFace.Cosi
             Ixvera.Proglibs.Dus.Dus.Assert(null != byteStreamB, "The connection was lost unexpectedly during method call but 'NetworkAdapter.GetIpV6Settings' has a return value or out params!");
             result = Ixvera.IFace.Cosi.IpV6SettingsMarshaller.Decode(byteStreamB.Reader, mConnectionHandler, mBrokers);
             mConnectionHandler.Free(byteStreamB);
-            //Macro CORBA_NowDones
             System.GC.KeepAlive(this);
             return result;
         }
@@ -333,7 +322,6 @@ namespace Ixvera.IFace.Cosi
             Ixvera.IFace.Cosi.IpV6SettingsMarshaller.Encode(byteStreamA.Writer, settings, mConnectionHandler, mBrokers);
             Ixvera.Proglibs.Ipc2.ByteStream byteStreamB = mConnectionHandler.Send(byteStreamA, true);
             mConnectionHandler.Free(byteStreamB);
-            //Macro CORBA_NowDones
             System.GC.KeepAlive(this);
         }
 
@@ -355,7 +343,6 @@ namespace Ixvera.IFace.Cosi
             Ixvera.IFace.Cosi.TestRepliesMarshaller.Encode(byteStreamA.Writer, testReply, mConnectionHandler, mBrokers);
             Ixvera.Proglibs.Ipc2.ByteStream byteStreamB = mConnectionHandler.Send(byteStreamA, true);
             mConnectionHandler.Free(byteStreamB);
-            //Macro CORBA_NowDones
             System.GC.KeepAlive(testReply);
             System.GC.KeepAlive(this);
         }
@@ -376,7 +363,6 @@ namespace Ixvera.IFace.Cosi
             Ixvera.IFace.Cosi.TestRepliesMarshaller.Encode(byteStreamA.Writer, testReply, mConnectionHandler, mBrokers);
             Ixvera.Proglibs.Ipc2.ByteStream byteStreamB = mConnectionHandler.Send(byteStreamA, true);
             mConnectionHandler.Free(byteStreamB);
-            //Macro CORBA_NowDones
             System.GC.KeepAlive(testReply);
             System.GC.KeepAlive(this);
         }
@@ -399,7 +385,6 @@ namespace Ixvera.IFace.Cosi
             Ixvera.IFace.Cosi.TestRepliesMarshaller.Encode(byteStreamA.Writer, testReply, mConnectionHandler, mBrokers);
             Ixvera.Proglibs.Ipc2.ByteStream byteStreamB = mConnectionHandler.Send(byteStreamA, true);
             mConnectionHandler.Free(byteStreamB);
-            //Macro CORBA_NowDones
             System.GC.KeepAlive(testReply);
             System.GC.KeepAlive(this);
         }

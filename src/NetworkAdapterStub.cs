@@ -86,7 +86,6 @@ namespace Ixvera.IFace.Cosi
                     ch.Free(data);
                     Instance.Subscribe(clientName, observer);
                     //Sync IPC call, the caller is assumed to await the result.
-                    //Macro CORBA_NowDones
                     int replySize = 0;
                     // Void methods still answer with an empty stream, because the proxy sends
                     // synchronously and blocks until a reply arrives.
@@ -100,7 +99,6 @@ namespace Ixvera.IFace.Cosi
                     ch.Free(data);
                     Instance.Unsubscribe(observer);
                     //Sync IPC call, the caller is assumed to await the result.
-                    //Macro CORBA_NowDones
                     int replySize = 0;
                     byteStreamReturnValue = ch.Allocate(replySize);
                     break;
@@ -111,7 +109,6 @@ namespace Ixvera.IFace.Cosi
                     ch.Free(data);
                     string result = Instance.GetName();
                     //Sync IPC call, the caller is assumed to await the result.
-                    //Macro CORBA_NowDones
                     int replySize = 0;
                     // The reply is sized exactly to the encoded string, with no header, because
                     // the proxy decodes the result straight from the start of the stream.
@@ -125,7 +122,6 @@ namespace Ixvera.IFace.Cosi
                     ch.Free(data);
                     string result = Instance.GetMacAddress();
                     //Sync IPC call, the caller is assumed to await the result.
-                    //Macro CORBA_NowDones
                     int replySize = 0;
                     replySize += StringMarshaller.SizeOf(result);
                     byteStreamReturnValue = ch.Allocate(replySize);
@@ -137,7 +133,6 @@ namespace Ixvera.IFace.Cosi
                     ch.Free(data);
                     Ixvera.IFace.Cosi.LinkInfo result = Instance.GetLinkInfo();
                     //Sync IPC call, the caller is assumed to await the result.
-                    //Macro CORBA_NowDones
                     int replySize = 0;
                     replySize += Ixvera.IFace.Cosi.LinkInfoMarshaller.SizeOf(result);
                     byteStreamReturnValue = ch.Allocate(replySize);
@@ -151,7 +146,6 @@ namespace Ixvera.IFace.Cosi
                     ch.Free(data);
                     Instance.SetLinkInfo(info);
                     //Sync IPC call, the caller is assumed to await the result.
-                    //Macro CORBA_NowDones
                     int replySize = 0;
                     byteStreamReturnValue = ch.Allocate(replySize);
                     break;
@@ -161,7 +155,6 @@ namespace Ixvera.IFace.Cosi
                     ch.Free(data);
                     Ixvera.IFace.Cosi.IpSettings result = Instance.GetIpSettings();
                     //Sync IPC call, the caller is assumed to await the result.
-                    //Macro CORBA_NowDones
                     int replySize = 0;
                     replySize += Ixvera.IFace.Cosi.IpSettingsMarshaller.SizeOf(result);
                     byteStreamReturnValue = ch.Allocate(replySize);
@@ -175,7 +168,6 @@ namespace Ixvera.IFace.Cosi
                     ch.Free(data);
                     Instance.SetIpSettings(settings);
                     //Sync IPC call, the caller is assumed to await the result.
-                    //Macro CORBA_NowDones
                     int replySize = 0;
                     byteStreamReturnValue = ch.Allocate(replySize);
                     break;
@@ -187,7 +179,6 @@ namespace Ixvera.IFace.Cosi
                     ch.Free(data);
                     Instance.SetIpV6Enabled(ipv6Enabled);
                     //Sync IPC call, the caller is assumed to await the result.
-                    //Macro CORBA_NowDones
                     int replySize = 0;
                     byteStreamReturnValue = ch.Allocate(replySize);
                     break;
@@ -197,7 +188,6 @@ namespace Ixvera.IFace.Cosi
                     ch.Free(data);
                     bool result = Instance.GetIpV6Enabled();
                     //Sync IPC call, the caller is assumed to await the result.
-                    //Macro CORBA_NowDones
                     int replySize = 0;
                     replySize += Ixvera.Proglibs.Ipc2.BoolMarshaller.SizeOf(result);
                     byteStreamReturnValue = ch.Allocate(replySize);
@@ -209,7 +199,6 @@ namespace Ixvera.IFace.Cosi
                     ch.Free(data);
                     Ixvera.IFace.Cosi.IpV6Settings result = Instance.GetIpV6Settings();
                     //Sync IPC call, the caller is assumed to await the result.
-                    //Macro CORBA_NowDones
                     int replySize = 0;
                     replySize += Ixvera.IFace.Cosi.IpV6SettingsMarshaller.SizeOf(result);
                     byteStreamReturnValue = ch.Allocate(replySize);
@@ -223,7 +212,6 @@ namespace Ixvera.IFace.Cosi
                     ch.Free(data);
                     Instance.SetIpV6Settings(settings);
                     //Sync IPC call, the caller is assumed to await the result.
-                    //Macro CORBA_NowDones
                     int replySize = 0;
                     byteStreamReturnValue = ch.Allocate(replySize);
                     break;
