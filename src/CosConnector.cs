@@ -29,7 +29,7 @@ namespace Ixvera.IFace.Cosi {
       requiredServices.Add("cosi");
       requiredServices.Add("datetime");
       sInstance.RegisterServerImpl(
-        "COSI", allowRemote, typeof(ICos), instance,
+        Defines.ModuleName, allowRemote, typeof(ICos), instance,
         (key, id, ch) => brokers.Cosi.MakeCosStub(key, id, ch, brokers, instance), requiredServices
       );
     }
@@ -54,7 +54,7 @@ namespace Ixvera.IFace.Cosi {
       List<string> requiredServices = new List<string>();
       requiredServices.Add("cosi");
       requiredServices.Add("datetime");
-      Ipc2.ConnectionHandler ch = sInstance.ConnectImpl("COSI", host, requiredServices);
+      Ipc2.ConnectionHandler ch = sInstance.ConnectImpl(Defines.ModuleName, host, requiredServices);
       // The connect request addresses stub id 0 in module 0, since no stub id or module lookup
       // exists yet before the first call.
       Ipc2.ByteStream toSend = ch.Allocate(
@@ -63,7 +63,7 @@ namespace Ixvera.IFace.Cosi {
         + Ipc2.IntMarshaller.SizeOf((int)FunctionID.COS__CONNECT)
       );
       Ipc2.IntMarshaller.Encode(
-        toSend.Writer, (int)0, ch
+        toSend.Writer, 0, ch
       );
       Ipc2.ByteMarshaller.Encode(
         toSend.Writer, (byte)0 /* cosi module identifier */, ch
